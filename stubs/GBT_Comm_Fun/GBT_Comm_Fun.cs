@@ -74,6 +74,13 @@ namespace GBT_Comm_Fun
         public Dictionary<string, string> Ext_Desp { get; set; } = new Dictionary<string, string>();
     }
 
+    /// <summary>A request from a panel to a device library: the page and its arguments.</summary>
+    public class UI_Args_Class
+    {
+        public Capability_Keys FunctionPage { get; set; }
+        public Dictionary<string, string> Ext_Desp { get; set; } = new Dictionary<string, string>();
+    }
+
     public static class Json_Fun
     {
         public static string Get_Json_String(object value, Type type)

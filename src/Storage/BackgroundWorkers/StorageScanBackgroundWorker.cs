@@ -20,6 +20,19 @@ namespace MB.CPNT.Internal.Storage.BackgroundWorkers
             this.DoWork += StorageScanBackgroundWorker_DoWork;
         }
 
+        /// <summary>Reads the drive set at once; the reply is null when no request can be built.</summary>
+        internal static bool GetStorageInformation(out Device_Capability_Desp result)
+        {
+            UI_Args_Class _uiArgs = null;
+
+            result = null;
+            StorageGenerater.Create4ReadUIArgs(ICStorageTargetTypes.PhysicalDriveSetInfo, out _uiArgs);
+            if (_uiArgs == null)
+                return false;
+
+            return ICDiskDriveDetector.Instance.Get_SetCapability(StorageGenerater.ToJsonString(_uiArgs), out result);
+        }
+
         private void StorageScanBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             UI_Args_Class _uiArgs = null;

@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using GBT_Comm_Fun;
+
+namespace MB.CPNT.Internal.Utilities
+{
+    /// <summary>Builds the capability records that the panels hand to the host.</summary>
+    public static class UserControlConverter
+    {
+        public static void GenerateStorage(int index, out Device_Capability_Desp capability)
+        {
+            capability = new Device_Capability_Desp
+            {
+                Support_Flag = 2112,
+                Device_Category_ID = 12,
+                Device_ID = index,
+                Device_Desp_Name = "SSD Toolbox",
+                Ext_Desp = new Dictionary<string, string>()
+            };
+        }
+
+        /// <summary>Adds the storage record to the list; a null list is first created.</summary>
+        public static void GenerateStorage(ref List<Device_Capability_Desp> capabilities)
+        {
+            Device_Capability_Desp capability;
+
+            if (capabilities == null)
+                capabilities = new List<Device_Capability_Desp>();
+            GenerateStorage(0, out capability);
+            capabilities.Add(capability);
+        }
+    }
+}
