@@ -51,14 +51,29 @@ namespace Gigabyte.IC.Data.Storage
         public int PhysicalAddress { get; set; }
         public string ModelNumber { get; set; }
         public string FirmwareRevision { get; set; }
+        public string SerialNumber { get; set; }
+        public double Capacity { get; set; }
         public int VendorID { get; set; }
         public ICStorageControllerFeatureTypes FeatureFlag { get; set; }
+        public ICStorageControllerFunction ControllerFunction { get; set; }
+    }
+
+    public class ICStorageControllerFunction
+    {
+        public string Text { get; set; }
+    }
+
+    public class ICStorageDriveLetter
+    {
+        public List<string> Drive { get; set; } = new List<string>();
     }
 
     public class ICStorageDiskDriveInfo : ICloneable
     {
         public ICStorageIdentifyDeviceData IdentifyDeviceData { get; set; } = new ICStorageIdentifyDeviceData();
         public int ControllerVendor { get; set; }
+        public int TemperatureSensorCount { get; set; }
+        public ICStorageDriveLetter DriveLetter { get; set; } = new ICStorageDriveLetter();
 
         public object Clone()
         {
@@ -71,22 +86,31 @@ namespace Gigabyte.IC.Data.Storage
         public List<ICStorageDiskDriveInfo> Infos { get; set; } = new List<ICStorageDiskDriveInfo>();
     }
 
-    /// <summary>One raw S.M.A.R.T. attribute; ToString gives its report line "ID,Name,Raw".</summary>
+    public class ICStorageSmartValue
+    {
+        public int CurrentValue { get; set; }
+        public int WorstValue { get; set; }
+        public long RawData { get; set; }
+    }
+
+    /// <summary>One S.M.A.R.T. attribute; ToString gives its report line "ID,Name,Raw".</summary>
     public class ICStorageSmartAttribute : ICloneable
     {
         public int Identifier { get; set; }
         public string Name { get; set; }
-        public long RawValue { get; set; }
+        public ICStorageSmartValue OriginalValue { get; set; } = new ICStorageSmartValue();
         public float DecodeValue { get; set; }
 
         public object Clone()
         {
-            return MemberwiseClone();
+            ICStorageSmartAttribute copy = (ICStorageSmartAttribute)MemberwiseClone();
+            copy.OriginalValue = new ICStorageSmartValue { CurrentValue = OriginalValue.CurrentValue, WorstValue = OriginalValue.WorstValue, RawData = OriginalValue.RawData };
+            return copy;
         }
 
         public override string ToString()
         {
-            return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}{3}", Identifier, Name, RawValue, Environment.NewLine);
+            return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}{3}", Identifier, Name, OriginalValue.RawData, Environment.NewLine);
         }
     }
 
