@@ -9,6 +9,7 @@ using Gigabyte.IC.Data.Storage;
 using Gigabyte.IC.Storage;
 using MB.CPNT.Internal.Storage;
 using MB.CPNT.Internal.Storage.BackgroundWorkers;
+using MB.CPNT.Internal.Utilities;
 using Xunit;
 
 namespace MB.CPNT.Internal.Tests
@@ -69,6 +70,13 @@ namespace MB.CPNT.Internal.Tests
             Assert.Equal(ICStorageTargetTypes.SecureErase, ICStorageStringValue.ParseOutputParameter(((Device_Capability_Desp)erased.Result).Ext_Desp));
 
             Assert.IsType<InvalidOperationException>(Run(new StorageSecureEraseBackgroundWorker(), unsupported).Error);
+            EventArgsConverter.To(((Device_Capability_Desp)erased.Result).Ext_Desp, out var success);
+            Assert.Null(success.Error);
+            // The panels read a refusal from the reply itself.
+            StorageGenerater.Create4WriteUIArgs(ICStorageTargetTypes.PhysicalDriveSecureErase, unsupported, string.Empty, out var request);
+            Assert.False(ICDiskDriveDetector.Instance.Get_SetCapability(StorageGenerater.ToJsonString(request), out var refused));
+            EventArgsConverter.To(refused.Ext_Desp, out var refusal);
+            Assert.NotNull(refusal.Error);
             ICDiskDriveDetector.Instance.DiskDrives.Remove(drive);
             Assert.IsType<InvalidOperationException>(Run(new StorageSecureEraseBackgroundWorker(), drive).Error);
             Assert.IsType<ArgumentNullException>(Run(new StorageSecureEraseBackgroundWorker(), "not a drive").Error);
