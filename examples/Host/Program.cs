@@ -1,0 +1,42 @@
+// The host's part and no more: it creates each top-level panel, hands it its arguments through
+// UICulture/SyncUI/SyncDevice, listens to its events and shows it. The drive below stands for what
+// the disk library would find on this machine.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Controls;
+using GBT_Comm_Fun;
+using Gigabyte.IC.Data.Storage;
+using Gigabyte.IC.Storage;
+using MB.CPNT.Internal.Storage;
+
+namespace Host
+{
+    public static class Program
+    {
+        [STAThread]
+        public static void Main()
+        {
+            Application app = new Application();
+            ICStorageDiskDriveInfo drive = new ICStorageDiskDriveInfo();
+            drive.IdentifyDeviceData.ModelNumber = "Example SSD";
+            drive.IdentifyDeviceData.FirmwareRevision = "1.0";
+            drive.IdentifyDeviceData.FeatureFlag = ICStorageControllerFeatureTypes.SecureErase | ICStorageControllerFeatureTypes.SEED;
+            ICDiskDriveDetector.Instance.DiskDrives.Add(drive);
+
+            TabControl tabs = new TabControl();
+            foreach (IGBT_Usercontrol_Interface panel in new IGBT_Usercontrol_Interface[] { new StorageGroupPanel() })
+            {
+                string name = panel.GetType().Name;
+                panel.UI_Event += args => Console.WriteLine("{0} UI_Event: {1} record(s)", name, args?.Count ?? 0);
+                panel.device_Plug_Event += args => Console.WriteLine("{0} device_Plug_Event: {1} record(s)", name, args?.Count ?? 0);
+                panel.UICulture(CultureInfo.CurrentUICulture.Name);
+                panel.SyncUI(new UI_Ini_Device_Args_Class { FunctionPage = Capability_Keys.Cap_SsdTool });
+                panel.SyncDevice(new List<Device_Sync_Info>());
+                tabs.Items.Add(new TabItem { Header = name, Content = panel });
+            }
+            app.Run(new Window { Title = "MB.CPNT.Internal host", Width = 1000, Height = 700, Content = tabs });
+        }
+    }
+}
