@@ -57,6 +57,11 @@ namespace MB.CPNT.Internal.Tests
             Assert.Equal(ICStorageTargetTypes.Retrieve, ICStorageStringValue.ParseOutputParameter(reply.Ext_Desp));
             Assert.Equal(new[] { "AORUS 1TB", "AORUS 2TB" },
                 StorageDataConverter.ToICStorageDiskDriveInfo(reply).Select(d => d.IdentifyDeviceData.ModelNumber));
+
+            // The group panel's commands read the drive set the same way, synchronously.
+            Assert.True(StorageScanBackgroundWorker.GetStorageInformation(out var set));
+            Assert.Equal(ICStorageTargetTypes.PhysicalDriveSetInfo, ICStorageStringValue.ParseOutputParameter(set.Ext_Desp));
+            Assert.Equal(2, StorageDataConverter.ToICStorageDiskDriveInfo(set).Count);
         }
 
         [Fact]
@@ -97,6 +102,24 @@ namespace MB.CPNT.Internal.Tests
         }
 
         [Fact]
+        public void DownloadedFirmwareWithoutADriveInItsDescriptionIsNotWritten()
+        {
+            AddDrive(4, "AORUS", ICStorageControllerFeatureTypes.FirmawreUpdate);
+            string link = "http://localhost/fw/ssd_" + Guid.NewGuid().ToString("N") + ".bin";
+            string path = StorageDownloadFirmwareBase.LinkToSaveFilePath(link);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, "firmware");
+            var item = new UpdateItemInfo { Link = link, ItemDescription = new DetailInformation { Descriptions = "SSD 4" } };
+
+            var completed = Run(new StorageWriteFirmwareBackgroundWorkerEx(), item);
+            File.Delete(path);
+
+            Assert.Null(completed.Error);
+            Assert.Null(completed.Result);
+            Assert.Empty(ICDiskDriveDetector.Instance.WrittenFirmware);
+        }
+
+        [Fact]
         public void DownloadedFirmwareIsWrittenToTheDriveItDescribesWithProgress()
         {
             AddDrive(4, "AORUS", ICStorageControllerFeatureTypes.FirmawreUpdate);
@@ -108,6 +131,7 @@ namespace MB.CPNT.Internal.Tests
             };
 
             Assert.IsType<FileNotFoundException>(Run(new StorageWriteFirmwareBackgroundWorkerEx(), item).Error);
+            Assert.IsType<ArgumentNullException>(Run(new StorageWriteFirmwareBackgroundWorkerEx(), new UpdateItemInfo { Link = " " }).Error);
 
             string path = StorageDownloadFirmwareBase.LinkToSaveFilePath(link);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
