@@ -6,7 +6,10 @@ namespace MB.CPNT.Internal.LED
     {
         None = 0,
         Generic = 1,
-        SelteviaEne = 2
+        SelteviaEne = 2,
+        AorusEne = 3,
+        SelteviaIte = 4,
+        SelteviaNuvoton = 5
     }
 
     public enum Set_info_selection
@@ -39,7 +42,24 @@ namespace MB.CPNT.Internal.LED
         Type_DDR2 = 25,
         Type_DDR3 = 26,
         Type_DDR4 = 27,
-        Type_DDR5 = 28
+        Type_DDR5 = 28,
+        Type_Static = 40,
+        Type_Pulse = 41,
+        Type_Flashing = 42,
+        Type_DoubleFlash = 43,
+        Type_Cycle = 44,
+        Type_Rainbow = 45,
+        Type_Wave1 = 46,
+        Type_Wave2 = 47,
+        Type_KingstonWave2 = 48,
+        Type_Droplet = 49,
+        Type_ColorDroplet = 50,
+        Type_Cascade = 51,
+        Type_ColorCasade = 52,
+        Type_ColorStrob = 53,
+        Type_Aorus = 54,
+        Type_CommonEffectLeds = 55,
+        Type_Logo_Ring_Ite = 56
     }
 
     public enum UsbMiscLightPatterns

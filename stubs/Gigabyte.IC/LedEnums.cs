@@ -1,0 +1,40 @@
+// Stand-in for the maker's Gigabyte.IC.Data.LED library (not to be had): the lighting enums the
+// panels name.
+using System;
+
+namespace Gigabyte.IC.Data.LED
+{
+    public enum ICLightingEffectModes
+    {
+        None, Undefined, Unknown, Still, Static, StaticColor, FixedColor, Effect_Static, Breath, Breathing, Effect_Breathing,
+        Pulse, PulseColor, Pulsing, PulsingLight, SbPulseColor, Blink, Flash, Flashing, Effect_Flashing, FrequenceFlash,
+        DoubleFlash, IteDoubleFlash, Flickering, StrobeColor, OnOff, AutoAction, Off, Effect_Off, Disable, Cycle,
+        ColorCycle, ColorCycling, CycleRainbow, Rainbow, IteRainbow, RainbowPhase, RainbowWave, Rainbow_Wave, RGBWave,
+        ColorWave, WaveRight, ColorBar, Droplet, ColorDroplet, IteDroplet, FadeInOut, Flowing, Flowing2, Qualization,
+        Effect_Music, VolumeLevel, SmartLights3Ch, Aorus, CorsairND00, CorsairND01, CorsairND03, CorsairND05
+    }
+
+    public enum ICLedDeviceVendors
+    {
+        Unknown, UNKNOWN, None, ENE, Ene, AORUS, Aorus, AORUSAPPEreation, ADATA, ASUS, AURA, CORSAIR, CORSAIR_GEN2, Corsair,
+        CorsairNuvoton, KINGSTON, Kingston, MSI, NUVOTON, Nuvoton, Patriot, SPECTRUM, Satori, Sonix, Transcend
+    }
+
+    public enum ICLedDeviceTypes
+    {
+        ICLedUnknown, Unknwon, None, ICLedRam, Dram, StandAlone, Storage, USB
+    }
+
+    [Flags]
+    public enum ICLightingSupportMode : long
+    {
+        None = 0, NONE = 0,
+        DARK = 1L << 0, Flashing = 1L << 1, SpectrumCycle = 1L << 2, Rainbow = 1L << 3, Music = 1L << 4, Test = 1L << 5,
+        set_1_LED = 1L << 6, set_3_LED = 1L << 7, set_6_LED = 1L << 8, set_12_LED = 1L << 9, set_12mix_LED = 1L << 10,
+        Breathing = 1L << 11, ColorCycle = 1L << 12, FixedColor = 1L << 13, FreqFlash = 1L << 14, StaticColor = 1L << 15,
+        PulseMode = 1L << 16, StrobeMode = 1L << 17, VarietyColor = 1L << 18, Disable = 1L << 19, Aorus = 1L << 20,
+        ENE = 1L << 21, Ene = 1L << 22, ITE = 1L << 23, Logo = 1L << 24, Onboard = 1L << 25, HardwareWord = 1L << 26,
+        Lighting_Service = 1L << 27, WindARGB_Device = 1L << 28, Common = 1L << 29, All = 1L << 30, All2 = 1L << 31,
+        All3 = 1L << 32, All_AdaptDevice = 1L << 33, Support_ALL = 1L << 34
+    }
+}
