@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Gigabyte.IC.Profile.Columns;
+using Gigabyte.IC.Profile;
 using Microsoft.Win32;
 
 namespace MB.CPNT.Internal.LED

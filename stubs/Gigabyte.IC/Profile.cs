@@ -19,15 +19,12 @@ namespace Gigabyte.IC.Profile
             return JsonConvert.SerializeObject(value, type, Formatting.None, null);
         }
     }
-}
 
-namespace Gigabyte.IC.Profile.Columns
-{
     /// <summary>One entry of a profile file index; KeyIndex and APPIndex are its primary key.</summary>
     public class ICFileInfoIndex
     {
         public int KeyIndex { get; set; }
-        public Gigabyte.IC.Profile.ICAPPTypes APPIndex { get; set; }
+        public ICAPPTypes APPIndex { get; set; }
         public string Description { get; set; } = string.Empty;
         public DateTime CreatedTime { get; set; } = DateTime.Now;
         public bool IsSelected { get; set; }
@@ -67,5 +64,13 @@ namespace Gigabyte.IC.Profile.Columns
             }
             return -1;
         }
+    }
+}
+
+namespace Gigabyte.IC.Profile.Columns
+{
+    // The storage workers import this namespace and use none of its types.
+    internal static class NamespaceAnchor
+    {
     }
 }
