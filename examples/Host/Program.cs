@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using GBT_Comm_Fun;
 using Gigabyte.IC.Data.Storage;
 using Gigabyte.IC.Storage;
+using MB.CPNT.Internal.LED;
 using MB.CPNT.Internal.Storage;
 
 namespace Host
@@ -26,7 +27,7 @@ namespace Host
             ICDiskDriveDetector.Instance.DiskDrives.Add(drive);
 
             TabControl tabs = new TabControl();
-            foreach (IGBT_Usercontrol_Interface panel in new IGBT_Usercontrol_Interface[] { new StorageGroupPanel() })
+            foreach (IGBT_Usercontrol_Interface panel in new IGBT_Usercontrol_Interface[] { new StorageGroupPanel(), new M2SSDPanel() })
             {
                 string name = panel.GetType().Name;
                 panel.UI_Event += args => Console.WriteLine("{0} UI_Event: {1} record(s)", name, args?.Count ?? 0);

@@ -634,7 +634,7 @@ namespace MB.CPNT.Internal.LED
             EnableEventHandler4BrightnessAndSpeed(bFlag);
 
             //Step 2 - Update new info
-            m_pattern = PatternConverter.ToGenUiPattern(args.EffectMode);
+            m_pattern = PatternConverter.ToGenUiPattern((UleLightingEffectModes)args.EffectMode);
             Pattern_Obj.Set_But_Selected((int)m_pattern);
 
             //UI display sync from MB Device
@@ -822,7 +822,7 @@ namespace MB.CPNT.Internal.LED
             }
 
             //Convert from UI To lib pattern
-            currentMode = PatternConverter.ToLibLedMode(pattern_type);
+            currentMode = (ICLightingEffectModes)PatternConverter.ToLibLedMode(pattern_type);
 
             EnableUI4ColorPicker(currentMode);
             EnableUI4BrightnessAndSpeed(currentMode);

@@ -28,5 +28,19 @@ namespace MB.CPNT.Internal.Utilities
             GenerateStorage(0, out capability);
             capabilities.Add(capability);
         }
+
+        /// <summary>Adds the M.2 SSD lighting record to the list; a null list is first created.</summary>
+        public static void GenerateRgbM2(ref List<Device_Capability_Desp> capabilities)
+        {
+            if (capabilities == null)
+                capabilities = new List<Device_Capability_Desp>();
+            capabilities.Add(new Device_Capability_Desp
+            {
+                Device_Category_ID = 12,
+                Device_ID = 0,
+                Device_Desp_Name = "M.2 SSD RGB",
+                Ext_Desp = new Dictionary<string, string>()
+            });
+        }
     }
 }

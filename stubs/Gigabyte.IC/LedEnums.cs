@@ -4,14 +4,16 @@ using System;
 
 namespace Gigabyte.IC.Data.LED
 {
+    /// <summary>The modes both libraries name share their numbers with UleLightingEffectModes.</summary>
     public enum ICLightingEffectModes
     {
-        None, Undefined, Unknown, Still, Static, StaticColor, FixedColor, Effect_Static, Breath, Breathing, Effect_Breathing,
-        Pulse, PulseColor, Pulsing, PulsingLight, SbPulseColor, Blink, Flash, Flashing, Effect_Flashing, FrequenceFlash,
-        DoubleFlash, IteDoubleFlash, Flickering, StrobeColor, OnOff, AutoAction, Off, Effect_Off, Disable, Cycle,
+        Still = 0, Breath = 1, Blink = 2, DoubleFlash = 3, AutoAction = 4, Off = 5, SmartLights3Ch = 8,
+        None = 100, Undefined, Unknown, Static, StaticColor, FixedColor, Effect_Static, Breathing, Effect_Breathing,
+        Pulse, PulseColor, Pulsing, PulsingLight, SbPulseColor, Flash, Flashing, Effect_Flashing, FrequenceFlash,
+        IteDoubleFlash, Flickering, StrobeColor, OnOff, Effect_Off, Disable, Cycle,
         ColorCycle, ColorCycling, CycleRainbow, Rainbow, IteRainbow, RainbowPhase, RainbowWave, Rainbow_Wave, RGBWave,
         ColorWave, WaveRight, ColorBar, Droplet, ColorDroplet, IteDroplet, FadeInOut, Flowing, Flowing2, Qualization,
-        Effect_Music, VolumeLevel, SmartLights3Ch, Aorus, CorsairND00, CorsairND01, CorsairND03, CorsairND05
+        Effect_Music, VolumeLevel, Aorus, CorsairND00, CorsairND01, CorsairND03, CorsairND05
     }
 
     public enum ICLedDeviceVendors

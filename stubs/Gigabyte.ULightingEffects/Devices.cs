@@ -20,3 +20,47 @@ namespace Gigabyte.ULightingEffects.Devices
         NUVOTON, Nuvoton, Patriot, PatriotUH, Sonix
     }
 }
+
+namespace Gigabyte.ULightingEffects.Devices
+{
+    public enum UleMcuTypes
+    {
+        TypeMcu
+    }
+
+    public enum UleMBIdentifyNumber
+    {
+        ULe_AllPlatform
+    }
+
+    /// <summary>
+    /// The peripheral LED devices (memory modules, SSDs, USB devices). The caller (the host or a
+    /// test) sets which manufacturer's device this machine has in InstalledManufacturer (0: none);
+    /// the effects written are kept in LastEffect.
+    /// </summary>
+    public class PeripheralDeviceManagement
+    {
+        public static int InstalledManufacturer { get; set; }
+
+        public static int[] LastEffect { get; private set; }
+
+        public bool IsSupported { get; private set; }
+        public int Manufacturer { get; private set; }
+
+        public void Disk_LED_Object(UleMcuTypes mcu, int index, UleMBIdentifyNumber board, bool reserved)
+        {
+            Manufacturer = InstalledManufacturer;
+            IsSupported = InstalledManufacturer != 0;
+        }
+
+        public uint SetLEDEffect(int blue, int green, int red, int speed, int mode, bool apply)
+        {
+            if (!IsSupported)
+            {
+                return 1;
+            }
+            LastEffect = new[] { blue, green, red, speed, mode };
+            return 0;
+        }
+    }
+}

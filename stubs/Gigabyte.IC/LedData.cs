@@ -1,0 +1,57 @@
+// Stand-in for the maker's Gigabyte.IC.Data.LED library (not to be had): the lighting records the
+// panels pass around, called members only.
+using System;
+using System.Collections.Generic;
+
+namespace Gigabyte.IC.Data.LED
+{
+    /// <summary>One lighting configuration: effect, levels and colour.</summary>
+    public class ICLedConfig
+    {
+        public ICLightingEffectModes EffectMode { get; set; }
+        public int BrightnessLv { get; set; }
+        public int SpeedLv { get; set; }
+        public uint LedColor0 { get; set; }
+        public uint LedColor1 { get; set; }
+        public uint LedColor2 { get; set; }
+
+        public object Clone()
+        {
+            return MemberwiseClone();
+        }
+    }
+
+    /// <summary>The effect a panel asks the device for.</summary>
+    public class ICLedInputArgs : ICLedConfig
+    {
+    }
+
+    public class ICLedMemoryInfo
+    {
+        public List<int> LedCount { get; set; } = new List<int>();
+    }
+
+    /// <summary>What a device is and which lighting it supports.</summary>
+    public class ICLedOverallDetail
+    {
+        public ICLedDeviceVendors Vendor { get; set; }
+        public ICLedDeviceTypes DeviceType { get; set; }
+        public ICLightingSupportMode SupportMode { get; set; }
+        public ICLedMemoryInfo MemoryInfo { get; set; } = new ICLedMemoryInfo();
+
+        public object Clone()
+        {
+            ICLedOverallDetail copy = (ICLedOverallDetail)MemberwiseClone();
+            copy.MemoryInfo = new ICLedMemoryInfo { LedCount = new List<int>(MemoryInfo.LedCount) };
+            return copy;
+        }
+    }
+}
+
+namespace Gigabyte.IC.Data.LED.Memory
+{
+    // The panels import this namespace; the memory records they use stand in Gigabyte.IC.Data.LED.
+    internal static class NamespaceAnchor
+    {
+    }
+}
