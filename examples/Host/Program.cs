@@ -27,7 +27,7 @@ namespace Host
             ICDiskDriveDetector.Instance.DiskDrives.Add(drive);
 
             TabControl tabs = new TabControl();
-            foreach (IGBT_Usercontrol_Interface panel in new IGBT_Usercontrol_Interface[] { new StorageGroupPanel(), new M2SSDPanel() })
+            foreach (IGBT_Usercontrol_Interface panel in new IGBT_Usercontrol_Interface[] { new StorageGroupPanel(), new M2SSDPanel(), new AicSSDPanel() })
             {
                 string name = panel.GetType().Name;
                 panel.UI_Event += args => Console.WriteLine("{0} UI_Event: {1} record(s)", name, args?.Count ?? 0);

@@ -658,7 +658,7 @@ namespace MB.CPNT.Internal.LED
       //
       // Updates UI
       //
-      newPattern = PatternConverter.ToGenUiPattern(args.EffectMode);
+      newPattern = PatternConverter.ToGenUiPattern((UleLightingEffectModes)args.EffectMode);
       // The change handlers stay detached while the controls are set here. Otherwise the values
       // written back into the controls would come back as user edits, each of which resends to the
       // device and saves the profile again.
@@ -824,7 +824,7 @@ namespace MB.CPNT.Internal.LED
       //
       // Convert 
       // 
-      sMode = PatternConverter.ToLibLedMode(PatternType);
+      sMode = (ICLightingEffectModes)PatternConverter.ToLibLedMode(PatternType);
       EnableUI4ColorPicker(sMode);
       EnableUI4BrightnessAndSpeed(sMode);
 

@@ -32,13 +32,24 @@ namespace MB.CPNT.Internal.Utilities
         /// <summary>Adds the M.2 SSD lighting record to the list; a null list is first created.</summary>
         public static void GenerateRgbM2(ref List<Device_Capability_Desp> capabilities)
         {
+            GenerateRgb(ref capabilities, "M.2 SSD RGB");
+        }
+
+        /// <summary>Adds the PCIe SSD card lighting record to the list; a null list is first created.</summary>
+        public static void GenerateRgbAIC(ref List<Device_Capability_Desp> capabilities)
+        {
+            GenerateRgb(ref capabilities, "AIC SSD RGB");
+        }
+
+        private static void GenerateRgb(ref List<Device_Capability_Desp> capabilities, string name)
+        {
             if (capabilities == null)
                 capabilities = new List<Device_Capability_Desp>();
             capabilities.Add(new Device_Capability_Desp
             {
                 Device_Category_ID = 12,
                 Device_ID = 0,
-                Device_Desp_Name = "M.2 SSD RGB",
+                Device_Desp_Name = name,
                 Ext_Desp = new Dictionary<string, string>()
             });
         }

@@ -35,12 +35,14 @@ namespace Gigabyte.ULightingEffects.Devices
 
     /// <summary>
     /// The peripheral LED devices (memory modules, SSDs, USB devices). The caller (the host or a
-    /// test) sets which manufacturer's device this machine has in InstalledManufacturer (0: none);
+    /// test) sets which manufacturer's disk and misc devices this machine has in InstalledManufacturer
+    /// and InstalledMiscManufacturer (0: none);
     /// the effects written are kept in LastEffect.
     /// </summary>
     public class PeripheralDeviceManagement
     {
         public static int InstalledManufacturer { get; set; }
+        public static int InstalledMiscManufacturer { get; set; }
 
         public static int[] LastEffect { get; private set; }
 
@@ -51,6 +53,12 @@ namespace Gigabyte.ULightingEffects.Devices
         {
             Manufacturer = InstalledManufacturer;
             IsSupported = InstalledManufacturer != 0;
+        }
+
+        public void Miscellaneous_LED_Object()
+        {
+            Manufacturer = InstalledMiscManufacturer;
+            IsSupported = InstalledMiscManufacturer != 0;
         }
 
         public uint SetLEDEffect(int blue, int green, int red, int speed, int mode, bool apply)

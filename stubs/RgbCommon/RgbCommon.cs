@@ -46,15 +46,17 @@ namespace GRgbStorage
 {
     using RgbCommon;
 
-    /// <summary>The board's M.2 SSD LED controller; DeviceName is empty when there is none.</summary>
-    public class RGB_MDot2Collection
+    /// <summary>
+    /// An SSD LED controller; DeviceName is empty when this machine has none. Each kind keeps its
+    /// own InstalledDeviceName (set by the caller) and LastEffect.
+    /// </summary>
+    public abstract class RgbLedController<TSelf>
     {
-        /// <summary>Name of the M.2 LED device on this machine, set by the caller.</summary>
         public static string InstalledDeviceName { get; set; } = string.Empty;
 
         public static RgbEffect LastEffect { get; private set; }
 
-        public RGB_MDot2Collection(string path, PLATFORM platform, MBIdentify board)
+        protected RgbLedController()
         {
             DeviceName = InstalledDeviceName;
         }
@@ -69,6 +71,22 @@ namespace GRgbStorage
             }
             LastEffect = new RgbEffect { Mode = mode, Color = color, Speed = speed, Brightness = brightness };
             return 0;
+        }
+    }
+
+    /// <summary>The board's M.2 SSD LED controller.</summary>
+    public class RGB_MDot2Collection : RgbLedController<RGB_MDot2Collection>
+    {
+        public RGB_MDot2Collection(string path, PLATFORM platform, MBIdentify board)
+        {
+        }
+    }
+
+    /// <summary>The LED controller of a PCIe SSD card.</summary>
+    public class RGB_PCIeSSDCard : RgbLedController<RGB_PCIeSSDCard>
+    {
+        public RGB_PCIeSSDCard(string path, PLATFORM platform, MBIdentify board)
+        {
         }
     }
 }
