@@ -1038,7 +1038,7 @@ namespace MB.CPNT.Internal.LED
 
             if ((this.m_devMgmnt != null) && this.m_devMgmnt.IsSupported == true)
             {
-                enumColor = PatternConverter.EneUiToLibLedMode(newPattern);
+                enumColor = (ICLightingEffectModes)PatternConverter.EneUiToLibLedMode(newPattern);
 
                 // A pattern change is written to every area and reselects all of them, so a
                 // per-LED selection does not survive a pattern change.

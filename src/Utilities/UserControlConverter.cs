@@ -41,6 +41,12 @@ namespace MB.CPNT.Internal.Utilities
             GenerateRgb(ref capabilities, "AIC SSD RGB");
         }
 
+        /// <summary>Adds the memory lighting record to the list; a null list is first created.</summary>
+        public static void GenerateRgbMemory(ref List<Device_Capability_Desp> capabilities)
+        {
+            GenerateRgb(ref capabilities, "Memory RGB");
+        }
+
         private static void GenerateRgb(ref List<Device_Capability_Desp> capabilities, string name)
         {
             if (capabilities == null)

@@ -45,5 +45,11 @@ namespace Color_Setting_Usercontrol
             channels[2].Value = color.B;
             setting = false;
         }
+
+        /// <summary>Shows a 0xRRGGBB colour without raising OnColorChange.</summary>
+        public void SetColor(uint color)
+        {
+            SetColor(Color.FromRgb((byte)(color >> 16), (byte)(color >> 8), (byte)color));
+        }
     }
 }

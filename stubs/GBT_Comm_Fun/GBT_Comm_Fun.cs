@@ -109,3 +109,15 @@ namespace GBT_Comm_Fun
         }
     }
 }
+
+namespace GBT_Comm_Fun
+{
+    /// <summary>The window messages the host forwards to Message_handler.</summary>
+    public enum WindowMessage
+    {
+        PBT_APMSUSPEND = 0x0004,
+        PBT_APMRESUMESUSPEND = 0x0007,
+        WM_POWERBROADCAST = 0x0218,
+        SC_CLOSE = 0xF060
+    }
+}

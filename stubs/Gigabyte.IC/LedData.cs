@@ -15,15 +15,24 @@ namespace Gigabyte.IC.Data.LED
         public uint LedColor1 { get; set; }
         public uint LedColor2 { get; set; }
 
-        public object Clone()
+        public virtual object Clone()
         {
             return MemberwiseClone();
         }
     }
 
-    /// <summary>The effect a panel asks the device for.</summary>
+    /// <summary>The effect a panel asks the device for; memory panels keep one entry per LED in Parameters.</summary>
     public class ICLedInputArgs : ICLedConfig
     {
+        public Memory.ICLedMemoryTargetTypes FunctionSelection { get; set; }
+        public List<ICLedConfig> Parameters { get; set; } = new List<ICLedConfig>();
+
+        public override object Clone()
+        {
+            ICLedInputArgs copy = (ICLedInputArgs)MemberwiseClone();
+            copy.Parameters = Parameters.ConvertAll(item => (ICLedConfig)item.Clone());
+            return copy;
+        }
     }
 
     public class ICLedMemoryInfo
@@ -50,8 +59,8 @@ namespace Gigabyte.IC.Data.LED
 
 namespace Gigabyte.IC.Data.LED.Memory
 {
-    // The panels import this namespace; the memory records they use stand in Gigabyte.IC.Data.LED.
-    internal static class NamespaceAnchor
+    public enum ICLedMemoryTargetTypes
     {
+        Memory
     }
 }

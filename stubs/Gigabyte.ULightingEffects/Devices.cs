@@ -14,15 +14,24 @@ namespace Gigabyte.ULightingEffects.Devices
         EC_MOUSEPAD, WD_AN1500, WD_D50, WD_P40, wdP40
     }
 
+    /// <summary>
+    /// Memory module vendors. The panels cast a vendor to Gigabyte.IC's ICLedDeviceVendors by number,
+    /// so the vendors both lists name carry the same numbers here.
+    /// </summary>
     public enum UleMemDeviceVendor
     {
-        Unknown, ENE, Corsair, GSKILL_TRIDENT_Z_ROYAL, GSkill, Gigabyte, ITE, ITE_GEN2, IteW3Small, Kingston, Kingstone,
-        NUVOTON, Nuvoton, Patriot, PatriotUH, Sonix
+        Unknown = 0, ENE = 3, Gigabyte = 5, Corsair = 11, Kingston = 15, Kingstone = 16, NUVOTON = 18, Nuvoton = 19,
+        Patriot = 20, Sonix = 23, GSKILL_TRIDENT_Z_ROYAL = 100, GSkill, ITE, ITE_GEN2, IteW3Small, PatriotUH
     }
 }
 
 namespace Gigabyte.ULightingEffects.Devices
 {
+    using System;
+    using System.Collections.Generic;
+    using System.Drawing;
+    using Gigabyte.IC.Data.LED;
+
     public enum UleMcuTypes
     {
         TypeMcu
@@ -41,23 +50,87 @@ namespace Gigabyte.ULightingEffects.Devices
     /// </summary>
     public class PeripheralDeviceManagement
     {
+        /// <summary>The memory modules' vendor (Unknown: none), module count and LEDs per module.</summary>
+        public static UleMemDeviceVendor InstalledMemoryVendor { get; set; }
+        public static int InstalledDimmCount { get; set; }
+        public static int InstalledLedsPerDimm { get; set; }
+
+        /// <summary>Per module, the last mode, colours, brightness and speed written by MemENESetLedEffect.</summary>
+        public static Dictionary<int, Tuple<int, List<Color>, int, int>> LastModuleEffects { get; } =
+            new Dictionary<int, Tuple<int, List<Color>, int, int>>();
+
+        /// <summary>Finds the installed memory modules, whatever their vendor.</summary>
+        public static PeripheralDeviceManagement CreateInstance(string customizeDir)
+        {
+            return CreateInstance(InstalledMemoryVendor, customizeDir);
+        }
+
+        /// <summary>Finds the installed memory modules when they are of the given vendor.</summary>
+        public static PeripheralDeviceManagement CreateInstance(UleMemDeviceVendor vendor, string customizeDir)
+        {
+            bool found = vendor != UleMemDeviceVendor.Unknown && vendor == InstalledMemoryVendor;
+            return new PeripheralDeviceManagement
+            {
+                IsSupported = found,
+                Manufacturer = found ? vendor : UleMemDeviceVendor.Unknown,
+                Type = found ? ICLedDeviceTypes.ICLedRam : ICLedDeviceTypes.ICLedUnknown
+            };
+        }
+
+        public string szManufacturer
+        {
+            get { return Manufacturer.ToString(); }
+        }
+
+        public ICLedDeviceTypes Type { get; private set; }
+
+        public uint MemENEGetLedCapability(ref int dimmCount, ref int ledCount)
+        {
+            if (!IsSupported)
+            {
+                return 1;
+            }
+            dimmCount = InstalledDimmCount;
+            ledCount = InstalledLedsPerDimm;
+            return 0;
+        }
+
+        public uint MemENESetLedEffect(int mode, int dimmIndex, List<Color> colors, int brightness, int speed)
+        {
+            if (!IsSupported || dimmIndex < 0 || dimmIndex >= InstalledDimmCount)
+            {
+                return 1;
+            }
+            LastModuleEffects[dimmIndex] = Tuple.Create(mode, new List<Color>(colors), brightness, speed);
+            return 0;
+        }
+
+        /// <summary>One effect for every module; it is kept in LastEffect as mode, colour, speed, brightness.</summary>
+        public uint SetLEDEffect2(int mode, int color, int speed, int brightness, bool apply, bool allModules)
+        {
+            if (!IsSupported)
+            {
+                return 1;
+            }
+            LastEffect = new[] { mode, color, speed, brightness };
+            return 0;
+        }
+
         public static int InstalledManufacturer { get; set; }
         public static int InstalledMiscManufacturer { get; set; }
 
         public static int[] LastEffect { get; private set; }
 
         public bool IsSupported { get; private set; }
-        public int Manufacturer { get; private set; }
+        public UleMemDeviceVendor Manufacturer { get; private set; }
 
         public void Disk_LED_Object(UleMcuTypes mcu, int index, UleMBIdentifyNumber board, bool reserved)
         {
-            Manufacturer = InstalledManufacturer;
             IsSupported = InstalledManufacturer != 0;
         }
 
         public void Miscellaneous_LED_Object()
         {
-            Manufacturer = InstalledMiscManufacturer;
             IsSupported = InstalledMiscManufacturer != 0;
         }
 
@@ -70,5 +143,37 @@ namespace Gigabyte.ULightingEffects.Devices
             LastEffect = new[] { blue, green, red, speed, mode };
             return 0;
         }
+    }
+}
+
+namespace Gigabyte.ULightingEffects.Devices
+{
+    /// <summary>A memory module's SPD vendor data, as WMI reports it.</summary>
+    public class UleRamModuleInformation
+    {
+        public UleRamModuleInformation(string manufacture, string partNumber)
+        {
+            Manufacture = manufacture;
+            PartNumber = partNumber;
+        }
+
+        public string Manufacture { get; set; }
+        public string PartNumber { get; set; }
+    }
+}
+
+// The memory panels import these namespaces; the ENE module calls stand on PeripheralDeviceManagement
+// and the SPD record on UleRamModuleInformation.
+namespace Gigabyte.ULightingEffects.Devices.ENE.MemoryModule
+{
+    internal static class NamespaceAnchor
+    {
+    }
+}
+
+namespace Gigabyte.ULightingEffects.Metadata.SPD
+{
+    internal static class NamespaceAnchor
+    {
     }
 }
