@@ -49,6 +49,19 @@ namespace MB.CPNT.Internal.Tests
         }
 
         [Fact]
+        public void IteMemoryButtonsRoundTripAndSmallModulesHaveSevenOfThem()
+        {
+            foreach (UiPatterns button in new[] { UiPatterns.Type_Static, UiPatterns.Type_DoubleFlash, UiPatterns.Type_Off,
+                UiPatterns.Type_Wave2, UiPatterns.Type_ColorCasade })
+            {
+                Assert.Equal(button, PatternConverter.ToIteUiPattern(PatternConverter.ToIteLedMode((int)button)));
+            }
+            Assert.Equal(ICLightingEffectModes.Disable, PatternConverter.ToIteW3SmallLedMode((int)UiPatterns.Type_Off));
+            Assert.Equal(ICLightingEffectModes.Static, PatternConverter.ToIteW3SmallLedMode((int)UiPatterns.Type_Wave2));
+            Assert.Equal(UiPatterns.Type_Static, PatternConverter.ToIteW3SmallUiPattern(ICLightingEffectModes.IteRainbow));
+        }
+
+        [Fact]
         public void ColoursPackAsArgbAndZeroGivesNoComponents()
         {
             Color c = Color.FromArgb(200, 16, 32, 48);

@@ -26,6 +26,7 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Gigabyte.IC.Data.LED;
 using Gigabyte.IC.Data.LED.Memory;
+using Gigabyte.IC.Data.SMBIOS;
 using Gigabyte.IC.Profile;
 using Gigabyte.ULightingEffects.Devices;
 using GBT_Comm_Fun;
@@ -1402,7 +1403,7 @@ namespace MB.CPNT.Internal.LED
             }
             else
             {
-                checkedInfo = PatternConverter.ToGenUiPattern(args.EffectMode);
+                checkedInfo = PatternConverter.ToGenUiPattern((UleLightingEffectModes)args.EffectMode);
             }
             Pattern_Obj.Set_But_Selected((int)checkedInfo);
             B_Args.Value = args.BrightnessLv;
@@ -1618,7 +1619,7 @@ namespace MB.CPNT.Internal.LED
             {
                 if (DeviceInfo.SupportMode == ICLightingSupportMode.All2) { aring = PatternConverter.ToIteLedMode(type); }
                 else if (DeviceInfo.SupportMode == ICLightingSupportMode.All3) { aring = PatternConverter.ToIteW3SmallLedMode(type); }
-                else { aring = PatternConverter.ToLibLedMode(type); }
+                else { aring = (ICLightingEffectModes)PatternConverter.ToLibLedMode(type); }
             }
             EnableUI4ColorPicker(aring);
             EnableUI4BrightnessAndSpeed(aring);

@@ -380,5 +380,66 @@ namespace MB.CPNT.Internal.LED
 
 			return model;
 		}
+
+		/// <summary>
+		/// The ITE memory modules' buttons and effects; the first seven are those the small
+		/// (W3) modules have.
+		/// </summary>
+		private static readonly UiPatterns[] IteUiPatterns =
+		{
+			UiPatterns.Type_Static, UiPatterns.Type_Pulse, UiPatterns.Type_Flash, UiPatterns.Type_DoubleFlash,
+			UiPatterns.Type_Cycle, UiPatterns.Type_Wave1, UiPatterns.Type_Off, UiPatterns.Type_Wave2,
+			UiPatterns.Type_ColorStrob, UiPatterns.Type_Droplet, UiPatterns.Type_ColorDroplet,
+			UiPatterns.Type_Cascade, UiPatterns.Type_ColorCasade
+		};
+
+		private static readonly ICLightingEffectModes[] IteLedModes =
+		{
+			ICLightingEffectModes.Static, ICLightingEffectModes.Pulse, ICLightingEffectModes.Flash,
+			ICLightingEffectModes.IteDoubleFlash, ICLightingEffectModes.Cycle, ICLightingEffectModes.WaveRight,
+			ICLightingEffectModes.Disable, ICLightingEffectModes.IteRainbow, ICLightingEffectModes.StrobeColor,
+			ICLightingEffectModes.IteDroplet, ICLightingEffectModes.ColorDroplet, ICLightingEffectModes.Flowing,
+			ICLightingEffectModes.Flowing2
+		};
+
+		private const int IteW3SmallCount = 7;
+
+		/// <summary>
+		/// ITE UIPattern ==&gt; ICLED Pattern; an unknown button gives Static.
+		/// </summary>
+		public static ICLightingEffectModes ToIteLedMode(int iPattern)
+		{
+			return ToIteLedMode(iPattern, IteUiPatterns.Length);
+		}
+
+		public static ICLightingEffectModes ToIteW3SmallLedMode(int iPattern)
+		{
+			return ToIteLedMode(iPattern, IteW3SmallCount);
+		}
+
+		/// <summary>
+		/// ICLED Pattern ==&gt; ITE UIPattern; an effect without a button gives Type_Static.
+		/// </summary>
+		public static UiPatterns ToIteUiPattern(ICLightingEffectModes mode)
+		{
+			return ToIteUiPattern(mode, IteLedModes.Length);
+		}
+
+		public static UiPatterns ToIteW3SmallUiPattern(ICLightingEffectModes mode)
+		{
+			return ToIteUiPattern(mode, IteW3SmallCount);
+		}
+
+		private static ICLightingEffectModes ToIteLedMode(int iPattern, int count)
+		{
+			int index = System.Array.IndexOf(IteUiPatterns, (UiPatterns)iPattern, 0, count);
+			return index < 0 ? ICLightingEffectModes.Static : IteLedModes[index];
+		}
+
+		private static UiPatterns ToIteUiPattern(ICLightingEffectModes mode, int count)
+		{
+			int index = System.Array.IndexOf(IteLedModes, mode, 0, count);
+			return index < 0 ? UiPatterns.Type_Static : IteUiPatterns[index];
+		}
 	}
 }
