@@ -1,14 +1,17 @@
 // The host's part and no more: it creates each top-level panel, hands it its arguments through
-// UICulture/SyncUI/SyncDevice, listens to its events and shows it. The drive below stands for what
-// the disk library would find on this machine.
+// UICulture/SyncUI/SyncDevice, listens to its events and shows it. The drive and the memory modules
+// below stand for what the disk and lighting libraries would find on this machine.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using GBT_Comm_Fun;
+using Gigabyte.IC.Data.SMBIOS;
 using Gigabyte.IC.Data.Storage;
 using Gigabyte.IC.Storage;
+using Gigabyte.ULightingEffects.Devices;
+using Gigabyte.ULightingEffects.Devices.ENE.MemoryModule;
 using MB.CPNT.Internal.LED;
 using MB.CPNT.Internal.Storage;
 
@@ -25,9 +28,14 @@ namespace Host
             drive.IdentifyDeviceData.FirmwareRevision = "1.0";
             drive.IdentifyDeviceData.FeatureFlag = ICStorageControllerFeatureTypes.SecureErase | ICStorageControllerFeatureTypes.SEED;
             ICDiskDriveDetector.Instance.DiskDrives.Add(drive);
+            WmiPhysicalMemory.Instance.MemoryType = SMBIOSMemoryTypes.DDR5;
+            EneMemoryAssistant.ControllerAddresses.Add(0x70);
+            PeripheralDeviceManagement.InstalledMemoryVendor = UleMemDeviceVendor.ENE;
+            PeripheralDeviceManagement.InstalledDimmCount = 2;
+            PeripheralDeviceManagement.InstalledLedsPerDimm = 8;
 
             TabControl tabs = new TabControl();
-            foreach (IGBT_Usercontrol_Interface panel in new IGBT_Usercontrol_Interface[] { new StorageGroupPanel(), new M2SSDPanel(), new AicSSDPanel() })
+            foreach (IGBT_Usercontrol_Interface panel in new IGBT_Usercontrol_Interface[] { new StorageGroupPanel(), new DramPanel(), new M2SSDPanel(), new AicSSDPanel() })
             {
                 string name = panel.GetType().Name;
                 panel.UI_Event += args => Console.WriteLine("{0} UI_Event: {1} record(s)", name, args?.Count ?? 0);

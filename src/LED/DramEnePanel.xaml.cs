@@ -77,6 +77,11 @@ namespace MB.CPNT.Internal.LED
         private NLog.Logger m_loger;
         private bool m_bNewBiosVerFlag = false;
         private int DimmLabelFontSize = 22;
+
+        /// <summary>
+        /// The slot labels shown for the modules, in order; DramPanel reports them to the web UI.
+        /// </summary>
+        public List<string> DRAM_Locator { get; } = new List<string>();
         /// <summary>
         /// 0xRRGGBB colors used in turn by the gradient modes, decoded through bytes[2], [1] and
         /// [0].
@@ -2134,6 +2139,7 @@ namespace MB.CPNT.Internal.LED
             }
 
             iDimmCount = dramDimmInfos.Count;
+            this.DRAM_Locator.Clear();
 
             foreach (var dramInfo in dramDimmInfos)
             {
@@ -2166,6 +2172,7 @@ namespace MB.CPNT.Internal.LED
 
                 var lbLocationText = ((Label)this.FindName("DRAM_" + iDramIndex.ToString() + "_Label"));
                 lbLocationText.Content = strLocationText;
+                this.DRAM_Locator.Add(strLocationText);
                 // [Issue#/Jira#PG431-4050] UI補丁-DARM插槽字型大小
 
                 lbLocationText.FontSize = DimmLabelFontSize;
@@ -2622,6 +2629,16 @@ namespace MB.CPNT.Internal.LED
 
         public void SyncUI(UI_Ini_Device_Args_Class DevInfo)
         {
+        }
+
+        /// <summary>
+        /// Applies the first lighting configuration of a web UI request (a JSON list of ICLedConfig)
+        /// to every module.
+        /// </summary>
+        public void SyncWebUI(string UI_Ini_Device_Args_string)
+        {
+            var configs = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ICLedConfig>>(UI_Ini_Device_Args_string);
+            this.Win32UpdateRgbControl(configs[0]);
         }
 
         /// <summary>

@@ -121,3 +121,13 @@ namespace GBT_Comm_Fun
         SC_CLOSE = 0xF060
     }
 }
+
+namespace GBT_Comm_Fun.Class
+{
+    /// <summary>The page a web UI request (FunctionPage) is meant for.</summary>
+    public enum ICFunctionPage_Enum
+    {
+        ICFunctionPage_Main = 0,
+        ICFunctionPage_Lighting = 1
+    }
+}

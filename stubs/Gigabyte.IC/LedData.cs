@@ -64,3 +64,13 @@ namespace Gigabyte.IC.Data.LED.Memory
         Memory
     }
 }
+
+namespace Gigabyte.IC.Data.LED.RGB
+{
+    /// <summary>The lighting capability a device reports to the host (Device_Capability_Desp.Support_Flag).</summary>
+    [Flags]
+    public enum ICApabilityFlags
+    {
+        set_3_LED = 1 << 7
+    }
+}

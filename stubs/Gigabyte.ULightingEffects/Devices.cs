@@ -162,14 +162,50 @@ namespace Gigabyte.ULightingEffects.Devices
     }
 }
 
-// The memory panels import these namespaces; the ENE module calls stand on PeripheralDeviceManagement
-// and the SPD record on UleRamModuleInformation.
 namespace Gigabyte.ULightingEffects.Devices.ENE.MemoryModule
 {
-    internal static class NamespaceAnchor
+    using System;
+    using System.Collections.Generic;
+
+    /// <summary>
+    /// Scans the memory bus for ENE lighting controllers. The caller sets the addresses that answer
+    /// (ControllerAddresses, and OledAddresses for modules with a display).
+    /// </summary>
+    public class EneMemoryAssistant
     {
+        public static EneMemoryAssistant Instance { get; } = new EneMemoryAssistant();
+
+        public static List<UInt16> ControllerAddresses { get; } = new List<UInt16>();
+        public static List<UInt16> OledAddresses { get; } = new List<UInt16>();
+
+        private bool initialized;
+
+        public void Init()
+        {
+            initialized = true;
+        }
+
+        public void Find(ref List<UInt16> addresses)
+        {
+            Scan(ControllerAddresses, addresses);
+        }
+
+        public void Find_OLED(ref List<UInt16> addresses)
+        {
+            Scan(OledAddresses, addresses);
+        }
+
+        private void Scan(List<UInt16> answering, List<UInt16> addresses)
+        {
+            if (initialized)
+            {
+                addresses.AddRange(answering);
+            }
+        }
     }
 }
+
+// The memory panels import this namespace; the SPD record stands in UleRamModuleInformation.
 
 namespace Gigabyte.ULightingEffects.Metadata.SPD
 {
