@@ -124,5 +124,29 @@ namespace MB.CPNT.Internal.Tests
             Assert.True(done.Wait(10000));
             Assert.Equal(false, result);
         }
+
+        [Fact]
+        public void CorsairWorkerFailsWhenItsServiceIsNotInstalled()
+        {
+            System.Exception error = null;
+            var done = new System.Threading.ManualResetEventSlim();
+            var worker = new CorsairServiceStatusBackgroundWorker();
+            worker.RunWorkerCompleted += (s, e) => { error = e.Error; done.Set(); };
+            worker.RunWorkerAsync();
+            Assert.True(done.Wait(10000));
+            Assert.IsType<System.NotSupportedException>(error);
+        }
+
+        [Fact]
+        public void ServiceControllerWithoutANameRefusesEveryCall()
+        {
+            Assert.False(EngineServiceController.CheckInstall(" "));
+            Assert.False(EngineServiceController.CheckInstall("CorsairService"));
+            var controller = new EngineServiceController();
+            Assert.Throws<System.ArgumentException>(() => controller.Status);
+            Assert.Throws<System.ArgumentException>(() => controller.Start());
+            controller.ServiceName = "";
+            Assert.Throws<System.ArgumentException>(() => controller.Stop());
+        }
     }
 }
