@@ -33,9 +33,10 @@ namespace Host
             PeripheralDeviceManagement.InstalledMemoryVendor = UleMemDeviceVendor.ENE;
             PeripheralDeviceManagement.InstalledDimmCount = 2;
             PeripheralDeviceManagement.InstalledLedsPerDimm = 8;
+            PeripheralDeviceManagement.InstalledMiscDevices.Add(UleMiscDeviceVendor.JMICRON);
 
             TabControl tabs = new TabControl();
-            foreach (IGBT_Usercontrol_Interface panel in new IGBT_Usercontrol_Interface[] { new StorageGroupPanel(), new DramPanel(), new M2SSDPanel(), new AicSSDPanel() })
+            foreach (IGBT_Usercontrol_Interface panel in new IGBT_Usercontrol_Interface[] { new StorageGroupPanel(), new DramPanel(), new M2SSDPanel(), new AicSSDPanel(), new UsbMiscPanel() })
             {
                 string name = panel.GetType().Name;
                 panel.UI_Event += args => Console.WriteLine("{0} UI_Event: {1} record(s)", name, args?.Count ?? 0);

@@ -976,7 +976,7 @@ namespace MB.CPNT.Internal.LED
             EnableEventHandler4BrightnessAndSpeed(bEnabled);
 
             // Maps the effect mode to the UI pattern index of the button to select.
-            UI_Pattern = PatternConverter.ToGenUiPattern(args.EffectMode);
+            UI_Pattern = PatternConverter.ToGenUiPattern((UleLightingEffectModes)args.EffectMode);
             this.Pattern_Obj.Set_But_Selected((int)UI_Pattern);
             this.B_Args.Value = args.BrightnessLv;
             this.S_Args.Value = args.SpeedLv;
@@ -1198,7 +1198,7 @@ namespace MB.CPNT.Internal.LED
                 return;
             }
 
-            patternMode = PatternConverter.ToLibLedMode(iUisPattern);
+            patternMode = (ICLightingEffectModes)PatternConverter.ToLibLedMode(iUisPattern);
             EnableUI4ColorPicker(patternMode);
             EnableUI4BrightnessAndSpeed(patternMode);
 

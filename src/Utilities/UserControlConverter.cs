@@ -47,14 +47,23 @@ namespace MB.CPNT.Internal.Utilities
             GenerateRgb(ref capabilities, "Memory RGB");
         }
 
-        private static void GenerateRgb(ref List<Device_Capability_Desp> capabilities, string name)
+        /// <summary>Adds one USB lighting record per device, numbered from 0; a null list is first created.</summary>
+        public static void GenerateRgbUsbEnclosure(int count, ref List<Device_Capability_Desp> capabilities)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                GenerateRgb(ref capabilities, "USB RGB", i);
+            }
+        }
+
+        private static void GenerateRgb(ref List<Device_Capability_Desp> capabilities, string name, int deviceId = 0)
         {
             if (capabilities == null)
                 capabilities = new List<Device_Capability_Desp>();
             capabilities.Add(new Device_Capability_Desp
             {
                 Device_Category_ID = 12,
-                Device_ID = 0,
+                Device_ID = deviceId,
                 Device_Desp_Name = name,
                 Ext_Desp = new Dictionary<string, string>()
             });

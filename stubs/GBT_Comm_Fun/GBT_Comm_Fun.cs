@@ -71,6 +71,7 @@ namespace GBT_Comm_Fun
     public class UI_Ini_Device_Args_Class
     {
         public Capability_Keys FunctionPage { get; set; }
+        public int Device_ID { get; set; }
         public Dictionary<string, string> Ext_Desp { get; set; } = new Dictionary<string, string>();
     }
 

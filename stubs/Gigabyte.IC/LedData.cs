@@ -74,3 +74,13 @@ namespace Gigabyte.IC.Data.LED.RGB
         set_3_LED = 1 << 7
     }
 }
+
+namespace Gigabyte.IC.Storage.LED
+{
+    /// <summary>One device's lighting configuration, by device name, in a multi-device profile.</summary>
+    public class ICLedConfig4MutliDev
+    {
+        public string DeviceName { get; set; }
+        public Gigabyte.IC.Data.LED.ICLedConfig LedConfigs { get; set; }
+    }
+}

@@ -139,3 +139,54 @@ namespace Gigabyte.IC.Profile
         }
     }
 }
+
+namespace Gigabyte.IC.Profile
+{
+    /// <summary>The profile store for panels that save one configuration per device: a list under each entry.</summary>
+    public class ICFunctionPreference<T> where T : class
+    {
+        private readonly ICFunctionSimplePreference<List<T>> m_store;
+
+        public ICFunctionPreference(ICAPPTypes app)
+        {
+            m_store = new ICFunctionSimplePreference<List<T>>(app);
+        }
+
+        public void Read(ref List<ICFileInfoIndex> items)
+        {
+            m_store.Read(ref items);
+        }
+
+        public bool Add(ICFileInfoIndex item, List<T> configs)
+        {
+            return m_store.Add(item, configs);
+        }
+
+        /// <summary>Fills the list with the configurations saved under the entry.</summary>
+        public bool ReadProfile(ICFileInfoIndex item, ref List<T> configs)
+        {
+            List<T> saved;
+            if (!m_store.ReadProfile(item, out saved))
+            {
+                return false;
+            }
+            configs.AddRange(saved);
+            return true;
+        }
+
+        public bool UpdateGroup(ICFileInfoIndex item)
+        {
+            return m_store.UpdateGroup(item);
+        }
+
+        public bool RemoveGroup(ICFileInfoIndex item)
+        {
+            return m_store.RemoveGroup(item);
+        }
+
+        public bool CopyGroup(ICFileInfoIndex source, ICFileInfoIndex destination)
+        {
+            return m_store.CopyGroup(source, destination);
+        }
+    }
+}

@@ -119,6 +119,27 @@ namespace Gigabyte.ULightingEffects.Devices
         public static int InstalledManufacturer { get; set; }
         public static int InstalledMiscManufacturer { get; set; }
 
+        /// <summary>The misc (USB) lighting devices found, in discovery order.</summary>
+        public static List<UleMiscDeviceVendor> InstalledMiscDevices { get; } = new List<UleMiscDeviceVendor>();
+
+        /// <summary>Per misc device index, the last mode, colour, speed and brightness written.</summary>
+        public static Dictionary<int, int[]> LastMiscDeviceEffects { get; } = new Dictionary<int, int[]>();
+
+        public UleMiscDeviceVendor[] ActiveDeviceArray
+        {
+            get { return IsSupported ? InstalledMiscDevices.ToArray() : new UleMiscDeviceVendor[0]; }
+        }
+
+        public uint MiscENESingleDeviceLedEffect(int index, int mode, int color, int speed, int brightness, bool apply, bool save)
+        {
+            if (!IsSupported || index < 0 || index >= InstalledMiscDevices.Count)
+            {
+                return 1;
+            }
+            LastMiscDeviceEffects[index] = new[] { mode, color, speed, brightness };
+            return 0;
+        }
+
         public static int[] LastEffect { get; private set; }
 
         public bool IsSupported { get; private set; }
@@ -131,7 +152,7 @@ namespace Gigabyte.ULightingEffects.Devices
 
         public void Miscellaneous_LED_Object()
         {
-            IsSupported = InstalledMiscManufacturer != 0;
+            IsSupported = InstalledMiscManufacturer != 0 || InstalledMiscDevices.Count > 0;
         }
 
         public uint SetLEDEffect(int blue, int green, int red, int speed, int mode, bool apply)
