@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 using GBT_Comm_Fun;
 using Gigabyte.IC.Data.SMBIOS;
 using Gigabyte.IC.Data.Storage;
@@ -23,6 +24,14 @@ namespace Host
         public static void Main()
         {
             Application app = new Application();
+            // The host's theme: the rainbow swatches the lighting panels paint for multicolour effects.
+            GradientStopCollection rainbow = new GradientStopCollection();
+            foreach (Color color in new[] { Colors.Red, Colors.Yellow, Colors.Lime, Colors.Cyan, Colors.Blue, Colors.Magenta })
+            {
+                rainbow.Add(new GradientStop(color, rainbow.Count / 5.0));
+            }
+            app.Resources["Gbt.CPNT.Brushes.Rainbow"] = new LinearGradientBrush(rainbow, 0);
+            app.Resources["Gbt.CPNT.Brushes.Rainbow_V"] = new LinearGradientBrush(rainbow, 90);
             ICStorageDiskDriveInfo drive = new ICStorageDiskDriveInfo();
             drive.IdentifyDeviceData.ModelNumber = "Example SSD";
             drive.IdentifyDeviceData.FirmwareRevision = "1.0";
