@@ -16,10 +16,15 @@ namespace Gigabyte.IC.Data.LED
         Effect_Music, VolumeLevel, Aorus, CorsairND00, CorsairND01, CorsairND03, CorsairND05
     }
 
+    /// <summary>
+    /// Device vendors. Names the panels spell in two ways stand for one vendor and share its number;
+    /// the memory library's UleMemDeviceVendor uses the same numbers.
+    /// </summary>
     public enum ICLedDeviceVendors
     {
-        Unknown, UNKNOWN, None, ENE, Ene, AORUS, Aorus, AORUSAPPEreation, ADATA, ASUS, AURA, CORSAIR, CORSAIR_GEN2, Corsair,
-        CorsairNuvoton, KINGSTON, Kingston, MSI, NUVOTON, Nuvoton, Patriot, SPECTRUM, Satori, Sonix, Transcend
+        Unknown = 0, None = 2, ENE = 3, Ene = ENE, Aorus = 5, AORUSAPPEreation = Aorus, ADATA = 8, CORSAIR = 11,
+        Corsair = CORSAIR, CorsairNuvoton = 14, KINGSTON = 15, Kingston = KINGSTON, NUVOTON = 18, Nuvoton = NUVOTON,
+        Patriot = 20, SPECTRUM = 21, Satori = 22, Sonix = 23
     }
 
     public enum ICLedDeviceTypes

@@ -20,8 +20,8 @@ namespace Gigabyte.ULightingEffects.Devices
     /// </summary>
     public enum UleMemDeviceVendor
     {
-        Unknown = 0, ENE = 3, Gigabyte = 5, Corsair = 11, Kingston = 15, Kingstone = 16, NUVOTON = 18, Nuvoton = 19,
-        Patriot = 20, Sonix = 23, GSKILL_TRIDENT_Z_ROYAL = 100, GSkill, ITE, ITE_GEN2, IteW3Small, PatriotUH
+        Unknown = 0, ENE = 3, Gigabyte = 5, Corsair = 11, Kingston = 15, Nuvoton = 18, Patriot = 20, Sonix = 23,
+        GSkill = 100, IteW3Small, PatriotUH
     }
 }
 
