@@ -4,13 +4,16 @@ using System;
 
 namespace Gigabyte.IC.Data.LED
 {
-    /// <summary>The modes both libraries name share their numbers with UleLightingEffectModes.</summary>
+    /// <summary>
+    /// The modes both libraries name share their numbers with UleLightingEffectModes; the steady
+    /// colour (Static) and the switched-off light (Disable) are the same modes as Still and Off.
+    /// </summary>
     public enum ICLightingEffectModes
     {
-        Still = 0, Breath = 1, Blink = 2, DoubleFlash = 3, AutoAction = 4, Off = 5, SmartLights3Ch = 8,
-        None = 100, Undefined, Unknown, Static, StaticColor, FixedColor, Effect_Static, Breathing, Effect_Breathing,
+        Still = 0, Static = Still, Breath = 1, Blink = 2, DoubleFlash = 3, AutoAction = 4, Off = 5, Disable = Off,
+        SmartLights3Ch = 8, None = 100, Undefined, Unknown, StaticColor, FixedColor, Effect_Static, Breathing, Effect_Breathing,
         Pulse, PulseColor, Pulsing, PulsingLight, SbPulseColor, Flash, Flashing, Effect_Flashing, FrequenceFlash,
-        IteDoubleFlash, Flickering, StrobeColor, OnOff, Effect_Off, Disable, Cycle,
+        IteDoubleFlash, Flickering, StrobeColor, OnOff, Effect_Off, Cycle,
         ColorCycle, ColorCycling, CycleRainbow, Rainbow, IteRainbow, RainbowPhase, RainbowWave, Rainbow_Wave, RGBWave,
         ColorWave, WaveRight, ColorBar, Droplet, ColorDroplet, IteDroplet, FadeInOut, Flowing, Flowing2, Qualization,
         Effect_Music, VolumeLevel, Aorus, CorsairND00, CorsairND01, CorsairND03, CorsairND05
