@@ -49,6 +49,19 @@ namespace MB.CPNT.Internal.Tests
         }
 
         [Fact]
+        public void PanelButtonsDecodeToTheirEffectAndSelectThemselvesAgain()
+        {
+            foreach (UiPatterns button in new[] { UiPatterns.Type_Static, UiPatterns.Type_Pulse, UiPatterns.Type_Flashing,
+                UiPatterns.Type_DoubleFlash, UiPatterns.Type_Rainbow, UiPatterns.Type_Off })
+            {
+                Assert.Equal(button, PatternConverter.ToGenUiPattern(PatternConverter.ToLibLedMode((int)button)));
+            }
+            Assert.Equal(UleLightingEffectModes.AutoAction, PatternConverter.ToLibLedMode((int)UiPatterns.Type_Cycle));
+            Assert.Equal(ICLightingEffectModes.Static, (ICLightingEffectModes)PatternConverter.ToLibLedMode((int)UiPatterns.Type_Static));
+            Assert.Equal(ICLightingEffectModes.Disable, (ICLightingEffectModes)PatternConverter.ToLibLedMode((int)UiPatterns.Type_Off));
+        }
+
+        [Fact]
         public void IteMemoryButtonsRoundTripAndSmallModulesHaveSevenOfThem()
         {
             foreach (UiPatterns button in new[] { UiPatterns.Type_Static, UiPatterns.Type_DoubleFlash, UiPatterns.Type_Off,
