@@ -35,6 +35,8 @@ namespace Host
             ICStorageDiskDriveInfo drive = new ICStorageDiskDriveInfo();
             drive.IdentifyDeviceData.ModelNumber = "Example SSD";
             drive.IdentifyDeviceData.FirmwareRevision = "1.0";
+            drive.IdentifyDeviceData.SerialNumber = "SN0001";
+            drive.IdentifyDeviceData.ControllerFunction = new ICStorageControllerFunction { Text = "S.M.A.R.T., TRIM" };
             drive.IdentifyDeviceData.FeatureFlag = ICStorageControllerFeatureTypes.SecureErase | ICStorageControllerFeatureTypes.SEED;
             ICDiskDriveDetector.Instance.DiskDrives.Add(drive);
             WmiPhysicalMemory.Instance.MemoryType = SMBIOSMemoryTypes.DDR5;

@@ -266,7 +266,8 @@ namespace MB.CPNT.Internal.Storage
 						// throws when the key is absent, and the exception leaves SyncUI.
 						tmpValue1 = DevInfo.Ext_Desp["Cap_Update"];
 						// Case-sensitive comparison: "Query" and "Query_Offline" start a rebuild,
-						// while "query" or any other value is ignored.
+						// "Update_List" starts the update of the items it lists, and "query" or
+						// any other value is ignored.
 						isEqualQuery = String.Compare(tmpValue1, "Query", false, usCulture) == 0;
 						isEqualQueryOffline = String.Compare(tmpValue1, "Query_Offline", false, usCulture) == 0;
 
@@ -280,6 +281,17 @@ namespace MB.CPNT.Internal.Storage
 							// before it handles other work.
 							Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new System.Action(() => {
 								ConvertListPassthrough("FirmwareUpdateTable");
+							}));
+						}
+						else if (String.Compare(tmpValue1, "Update_List", false, usCulture) == 0)
+						{
+							// The host hands back the items it picked, in the JSON form the panel
+							// sent them; they become the queue of the download-then-write chain.
+							ToUpdateItemInfo(DevInfo.Ext_Desp["Update_List"], out List<UpdateItemInfo> pickedItems);
+
+							Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new System.Action(() => {
+								UpdateItems = pickedItems ?? new List<UpdateItemInfo>();
+								DelayStartDownLoadFileInBackground(TimeSpan.FromSeconds(2));
 							}));
 						}
 						else
@@ -956,7 +968,7 @@ namespace MB.CPNT.Internal.Storage
 		/// <summary>
 		/// Loads a language file only when the UI name derived from the culture differs from
 		/// LocaleName. Because LocaleName starts as "en-US", a first call that maps to en-US loads
-		/// nothing, and slot 0 keeps the empty dictionary declared in the XAML.
+		/// nothing, and slot 0 keeps the en-US dictionary declared in the XAML.
 		/// </summary>
 		private void SetUICulture(string CurrentUICulture)
         {

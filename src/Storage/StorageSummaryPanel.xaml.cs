@@ -17,7 +17,7 @@ namespace MB.CPNT.Internal.Storage
         /// </summary>
         public static readonly DependencyProperty SchemeProperty =
             DependencyProperty.Register("Scheme", typeof(ICStorageDiskDriveInfo), typeof(StorageSummaryPanel),
-                new PropertyMetadata(new ICStorageDiskDriveInfo()));
+                new PropertyMetadata(new ICStorageDiskDriveInfo(), OnSchemePropertyChanged));
         /// <summary>
         /// Dependency property for PowerOnTime
         /// </summary>
@@ -232,6 +232,24 @@ namespace MB.CPNT.Internal.Storage
         }
 
         /// <summary>
+        /// Handles the on scheme property changed: the drive's model, firmware, serial number,
+        /// drive letters (joined with ", ") and controller features.
+        /// </summary>
+        private bool HandleOnSchemePropertyChanged(ICStorageDiskDriveInfo newArgs)
+        {
+            var isHandled = true;
+            var identifyDeviceData = newArgs?.IdentifyDeviceData;
+
+            DiskModelValueTextBlock.Text = identifyDeviceData?.ModelNumber ?? string.Empty;
+            DiskFirmwareVersionValueTextBlock.Text = identifyDeviceData?.FirmwareRevision ?? string.Empty;
+            DiskSerialNumberValueTextBlock.Text = identifyDeviceData?.SerialNumber ?? string.Empty;
+            DiskDriveLetterValueTextBlock.Text = newArgs?.DriveLetter?.Drive == null ? string.Empty : string.Join(", ", newArgs.DriveLetter.Drive);
+            FeatureeValueTextBlock.Text = identifyDeviceData?.ControllerFunction?.Text ?? string.Empty;
+
+            return isHandled;
+        }
+
+        /// <summary>
         /// Handles the on average erase count visibility property changed.
         /// </summary>
         private bool HandleOnAverageEraseCountVisibilityPropertyChanged(Visibility newArgs)
@@ -282,6 +300,28 @@ namespace MB.CPNT.Internal.Storage
                 _targetValue = (float)args.NewValue;
 
                 _handler.HandleOnPowerOnTimePropertyChanged(_targetValue);
+            }
+            catch (Exception)
+            {
+                /* DO NOTHING */
+            }
+        }
+
+        /// <summary>
+        /// Called when [Scheme property changed].
+        /// </summary>
+        private static void OnSchemePropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
+        {
+            StorageSummaryPanel _handler = null;
+
+            _handler = obj as StorageSummaryPanel;
+
+            if (_handler == null)
+                return;
+
+            try
+            {
+                _handler.HandleOnSchemePropertyChanged(args.NewValue as ICStorageDiskDriveInfo);
             }
             catch (Exception)
             {
