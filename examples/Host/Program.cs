@@ -13,6 +13,7 @@ using Gigabyte.IC.Data.Storage;
 using Gigabyte.IC.Storage;
 using Gigabyte.ULightingEffects.Devices;
 using Gigabyte.ULightingEffects.Devices.ENE.MemoryModule;
+using GRgbStorage;
 using MB.CPNT.Internal.LED;
 using MB.CPNT.Internal.Storage;
 
@@ -45,6 +46,11 @@ namespace Host
             PeripheralDeviceManagement.InstalledDimmCount = 2;
             PeripheralDeviceManagement.InstalledLedsPerDimm = 8;
             PeripheralDeviceManagement.InstalledMiscDevices.Add(UleMiscDeviceVendor.JMICRON);
+            PeripheralDeviceManagement.InstalledMiscDevices.Add(UleMiscDeviceVendor.DATABYTE);
+            RGB_MDot2Collection.InstalledDeviceName = "Example M.2 SSD";
+            // The AIC panel asks the misc LED object first, so with the USB devices above it takes
+            // that path; the card is found once no misc device is given.
+            RGB_PCIeSSDCard.InstalledDeviceName = "Example PCIe SSD card";
 
             TabControl tabs = new TabControl();
             foreach (IGBT_Usercontrol_Interface panel in new IGBT_Usercontrol_Interface[] { new StorageGroupPanel(), new DramPanel(), new M2SSDPanel(), new AicSSDPanel(), new UsbMiscPanel() })
@@ -53,7 +59,13 @@ namespace Host
                 panel.UI_Event += args => Console.WriteLine("{0} UI_Event: {1} record(s)", name, args?.Count ?? 0);
                 panel.device_Plug_Event += args => Console.WriteLine("{0} device_Plug_Event: {1} record(s)", name, args?.Count ?? 0);
                 panel.UICulture(CultureInfo.CurrentUICulture.Name);
-                panel.SyncUI(new UI_Ini_Device_Args_Class { FunctionPage = Capability_Keys.Cap_SsdTool });
+                // The storage page reads Cap_SsdTool; the lighting pages read FUNC_CAP_RGB_LED, and
+                // the USB page makes Device_ID (the second USB device) the one it edits.
+                panel.SyncUI(new UI_Ini_Device_Args_Class
+                {
+                    FunctionPage = panel is StorageGroupPanel ? Capability_Keys.Cap_SsdTool : Capability_Keys.FUNC_CAP_RGB_LED,
+                    Device_ID = 1
+                });
                 panel.SyncDevice(new List<Device_Sync_Info>());
                 tabs.Items.Add(new TabItem { Header = name, Content = panel });
             }

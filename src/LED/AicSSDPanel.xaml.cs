@@ -1193,9 +1193,9 @@ namespace MB.CPNT.Internal.LED
         return;
       }
 
-      // Only a first selection, with nothing removed, is handled here. It forces SelectedIndex to
-      // the added item's index, which is -1 if the item is not in Configurations. A switch between
-      // two profiles has a removed item and does nothing in this handler.
+      // A first selection, with nothing removed, forces SelectedIndex to the added item's index,
+      // which is -1 if the item is not in Configurations. A switch between two profiles loads the
+      // chosen profile into Configuration.
       if (e.RemovedItems.Count == 0 &&
           e.AddedItems.Count > 0)
       {
@@ -1204,6 +1204,16 @@ namespace MB.CPNT.Internal.LED
         {
           UcProfileComboBox.SelectedIndex = nCounters;
         }
+      }
+      else
+      {
+        RetrieveProfileConfig(ProfileGroupSelection, out ICLedConfig sConfig);
+        if (Configuration != null && sConfig != null)
+        {
+          Configuration = (ICLedConfig)sConfig.Clone();
+        }
+        ChangeColorAreaRectangle(Configuration);
+        UpdateDescription4ProfileIndexTable(ProfileGroupSelection);
       }
     }
 

@@ -1641,9 +1641,17 @@ namespace MB.CPNT.Internal.LED
             }
             else
             {
-                // For later selections, the new group is read, the preview repainted from the
-                // current Configuration, and the newly selected group's entry written back.
+                // For later selections, the new group is read, the active device's entry becomes
+                // Configuration, the preview is repainted and the group's entry written back.
                 this.RetrieveProfileConfig(ProfileGroupSelection, ref pCurrentConfig);
+                foreach (ICLedConfig4MutliDev item in pCurrentConfig ?? new List<ICLedConfig4MutliDev>())
+                {
+                    if (m_activeDevices.lstUsbDevices[m_activeDevices.ActionIndex].uleMiscDeviceVendor == ConvertUsbDeviceNametoVendor("" + item.DeviceName))
+                    {
+                        newConfig = item.LedConfigs;
+                        break;
+                    }
+                }
                 if (Configuration != null && newConfig != null && pCurrentConfig != null)
                 {
                     Configuration = (ICLedConfig)newConfig.Clone();
