@@ -286,11 +286,13 @@ namespace MB.CPNT.Internal.Storage
 						else if (String.Compare(tmpValue1, "Update_List", false, usCulture) == 0)
 						{
 							// The host hands back the items it picked, in the JSON form the panel
-							// sent them; they become the queue of the download-then-write chain.
+							// sent them; they become the queue of the download-then-write chain,
+							// which starts from the idle index -1 so that its first item is index 0.
 							ToUpdateItemInfo(DevInfo.Ext_Desp["Update_List"], out List<UpdateItemInfo> pickedItems);
 
 							Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new System.Action(() => {
 								UpdateItems = pickedItems ?? new List<UpdateItemInfo>();
+								UpdateItemIndex = -1;
 								DelayStartDownLoadFileInBackground(TimeSpan.FromSeconds(2));
 							}));
 						}
