@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using Gigabyte.IC.Data.LED;
 using Gigabyte.ULightingEffects.Devices;
 using MB.CPNT.Internal.LED;
@@ -88,12 +89,14 @@ namespace MB.CPNT.Internal.Tests
         }
 
         [Fact]
-        public void UsbDevicesCloneDeeplyAndEqualOnlyThemselves()
+        public void UsbDevicesCloneDeeplyAndEqualByValue()
         {
             var active = new UsbActiveTypes { ActionIndex = 2 };
             active.lstUsbDevices.Add(new UsbDevice { index = 1, uleMiscDeviceVendor = UleMiscDeviceVendor.WD_P40, bSyncFlag = true });
 
             var copy = (UsbActiveTypes)active.Clone();
+            Assert.True(active.Equals(copy));
+            Assert.True(active.lstUsbDevices[0].Equals(copy.lstUsbDevices[0]));
             copy.lstUsbDevices[0].bSyncFlag = false;
 
             Assert.Equal(2, copy.ActionIndex);
@@ -117,6 +120,7 @@ namespace MB.CPNT.Internal.Tests
             var copy = (DramInfo)info.Clone();
             Assert.True(info.Equals(copy));
             Assert.NotSame(info.dramDimmInfos[0], copy.dramDimmInfos[0]);
+            Assert.Equal(2, new HashSet<DramDimmInfo>(info.dramDimmInfos.Concat(copy.dramDimmInfos)).Count);
 
             copy.dramDimmInfos.Reverse();
             Assert.False(info.Equals(copy));

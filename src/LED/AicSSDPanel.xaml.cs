@@ -217,9 +217,8 @@ namespace MB.CPNT.Internal.LED
     /// <param name="uiColor">The user interface color.</param>
     public void SyncRGB(uint uiColor)
     {
-      // The Aorus card is detected only when IsSupported is false, so SyncRGB leaves an Aorus card
-      // unchanged.
-      if (!m_devMgmnt.IsSupported)
+      // The Aorus card is detected only when IsSupported is false, so only the ENE path is checked.
+      if (!IsAorusDevice && !m_devMgmnt.IsSupported)
       {
         return;
       }
@@ -401,7 +400,8 @@ namespace MB.CPNT.Internal.LED
       }
       else
       {
-        nSelectedIndex = ICFileInfoIndex.IndexOfSelection(pUserConfiguration);
+        // With none flagged as selected, the first profile is loaded, as the combo box shows it.
+        nSelectedIndex = Math.Max(ICFileInfoIndex.IndexOfSelection(pUserConfiguration), 0);
         if (nSelectedIndex >= 0)
         {
           pTargetConfig = pUserConfiguration[nSelectedIndex];
@@ -409,9 +409,8 @@ namespace MB.CPNT.Internal.LED
         }
       }
 
-      // Profiles may exist with none flagged as selected, or the selected one may not be readable.
-      // In both cases this returns true from the device step, Configuration keeps its metadata
-      // default and the profile combo box is not filled.
+      // The selected profile may not be readable. This then returns true from the device step,
+      // Configuration keeps its metadata default and the profile combo box is not filled.
       if (pCurrentConfigs == null)
       {
         return bSucceed;

@@ -65,5 +65,13 @@ namespace MB.CPNT.Internal.LED
             result = true;
             return result;
         }
+
+        /// <summary>
+        /// Built from the four fields that Equals compares, so equal slots hash alike.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return HashCode.Combine(this.BankLabel, this.DeviceLocator, this.SMBIOSMemoryType, this.Tag);
+        }
     }
 }

@@ -1759,8 +1759,8 @@ namespace MB.CPNT.Internal.LED
                                     But.Opacity = Select_Op;
                                     Area_List[i].Selected = true;
                                     Selected_Area = Area_List[i];
-                                    // 更新Color bar
-                                    Color_Area_Control.SetColor(Configurations.Parameters[i].LedColor0);
+                                    // 更新Color bar; a LED past the saved parameters shows the last one, as its area does.
+                                    Color_Area_Control.SetColor(Configurations.Parameters[Math.Min(i, Configurations.Parameters.Count - 1)].LedColor0);
                                 }
                                 else
                                 {

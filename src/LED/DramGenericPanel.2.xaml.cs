@@ -1840,11 +1840,11 @@ namespace MB.CPNT.Internal.LED
             {
                 // New value.
                 newValue = (ICLedOverallDetail)args.NewValue;
-                // Exceptions while building the effect list are swallowed, and the previous list
-                // stays.
+                // Exceptions while building the effect list are logged and swallowed, and the
+                // previous list stays.
                 owner.HandleOnDeviceInfoPropertyChanged(newValue);
             }
-            catch (Exception) { }
+            catch (Exception ex) { owner.m_loger.Info(ex); }
         }
 
         private static void OnConfigurationPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
@@ -1861,12 +1861,12 @@ namespace MB.CPNT.Internal.LED
             try
             {
                 newValue = (ICLedConfig)args.NewValue;
-                // Any exception from the handler is swallowed here, including
+                // Any exception from the handler is logged and swallowed here, including
                 // NotSupportedException or ArgumentException from Win32UpdateRgbControl. A failed
                 // hardware write therefore leaves the controls showing the new values.
                 owner.HandleOnConfigurationPropertyChanged(newValue);
             }
-            catch (Exception) { }
+            catch (Exception ex) { owner.m_loger.Info(ex); }
         }
         #endregion
 

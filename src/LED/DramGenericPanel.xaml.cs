@@ -2348,8 +2348,8 @@ namespace MB.CPNT.Internal.LED
         #region DependencyProperty Event Method
         /// <summary>
         /// Static callback for DeviceInfo changes; it forwards the new value to the instance and
-        /// swallows any exception, so a failure while building the pattern buttons is not raised to
-        /// the caller.
+        /// logs and swallows any exception, so a failure while building the pattern buttons is not
+        /// raised to the caller.
         /// </summary>
         private static void OnDeviceInfoPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
@@ -2363,14 +2363,16 @@ namespace MB.CPNT.Internal.LED
                 temp2 = (ICLedOverallDetail)args.NewValue;
                 Temp.HandleOnDeviceInfoPropertyChanged(temp2);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Temp.m_loger.Info(ex);
             }
         }
 
         /// <summary>
         /// Static callback for Configuration changes; any exception from the handler, including a
-        /// failed hardware write, is discarded, so assigning Configuration never throws from here.
+        /// failed hardware write, is logged and discarded, so assigning Configuration never throws
+        /// from here.
         /// </summary>
         private static void OnConfigurationPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
@@ -2384,8 +2386,9 @@ namespace MB.CPNT.Internal.LED
                 temp2 = (ICLedConfig)args.NewValue;
                 Temp.HandleOnConfigurationPropertyChanged(temp2);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Temp.m_loger.Info(ex);
             }
         }
         #endregion

@@ -582,8 +582,9 @@ namespace MB.CPNT.Internal.LED
             gbtCapability = new Device_Capability_Desp();
             gbtCapabilityList = new List<Device_Capability_Desp>();
 
-            // An Unknown vendor yields an empty string instead of a record.
-            if (this.DeviceInfo.Vendor == ICLedDeviceVendors.Unknown)
+            // No device (refused at detection) or an Unknown vendor yields an empty string instead
+            // of a record.
+            if (this.DeviceInfo == null || this.DeviceInfo.Vendor == ICLedDeviceVendors.Unknown)
             {
                 szDeviceCapabilityDesps = "";
                 return;
@@ -1635,6 +1636,8 @@ namespace MB.CPNT.Internal.LED
                         pRamDimmsInfos.Add(ramDimmInfo);
                     }
                 }
+                ramEnumerator.Dispose();
+                searcher.Dispose();
 
                 if (HardwareInfo != null)
                 {

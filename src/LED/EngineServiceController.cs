@@ -163,9 +163,10 @@ namespace MB.CPNT.Internal.LED
                 return;
             }
             m_serviceManager.Pause();
-            // Polls once a second with no time limit until the service reports Paused, so a
-            // service that never pauses blocks the caller.
-            while (m_serviceManager.Status != ServiceControllerStatus.Paused)
+            // Polls once a second with no time limit until the service reports Paused, or Stopped
+            // when it stops or fails instead of pausing.
+            while (m_serviceManager.Status != ServiceControllerStatus.Paused &&
+                   m_serviceManager.Status != ServiceControllerStatus.Stopped)
             {
                 System.Threading.Thread.Sleep(1000);
                 m_serviceManager.Refresh();

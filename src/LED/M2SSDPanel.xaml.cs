@@ -380,7 +380,9 @@ namespace MB.CPNT.Internal.LED
             }
             else
             {
-                index = ICFileInfoIndex.IndexOfSelection(refConfigs);
+                // With none flagged as selected, the first profile is loaded, as the combo box
+                // shows it.
+                index = Math.Max(ICFileInfoIndex.IndexOfSelection(refConfigs), 0);
                 if(index >= 0)
                 {
                     pFileKeyIndex = refConfigs[index];

@@ -66,6 +66,21 @@ namespace MB.CPNT.Internal.LED
             }
             else
             {
+                // Devices are compared by position, as the list is kept.
+                if (this.ActionIndex != other.ActionIndex || this.lstUsbDevices.Count != other.lstUsbDevices.Count)
+                {
+                    return IsSame;
+                }
+
+                for (int i = 0; i < this.lstUsbDevices.Count; i++)
+                {
+                    if (!this.lstUsbDevices[i].Equals(other.lstUsbDevices[i]))
+                    {
+                        return IsSame;
+                    }
+                }
+
+                IsSame = true;
                 return IsSame;
             }
         }
@@ -131,6 +146,9 @@ namespace MB.CPNT.Internal.LED
             }
             else
             {
+                IsSame = this.index == other.index &&
+                         this.uleMiscDeviceVendor == other.uleMiscDeviceVendor &&
+                         this.bSyncFlag == other.bSyncFlag;
                 return IsSame;
             }
         }

@@ -813,6 +813,12 @@ namespace MB.CPNT.Internal.LED
                 return;
             }
 
+            // No device had a profile entry (or none was found), so there are no settings to show.
+            if (Configuration is null)
+            {
+                return;
+            }
+
             RetrieveProfileConfig(ProfileGroupSelection, out pCurrentConfigs);
             iAfterTransferIndex = m_activeDevices.ActionIndex;
 
@@ -849,6 +855,12 @@ namespace MB.CPNT.Internal.LED
             bool bRtn = false;
             ICLedConfig tmpConfig = null;
             List<ICLedConfig4MutliDev> pCurrentConfigs = null;
+
+            // No device had a profile entry, so there are no settings to reapply.
+            if (Configuration is null)
+            {
+                return bRtn;
+            }
 
             bRtn = RetrieveProfileConfig(ProfileGroupSelection, out pCurrentConfigs);
 
@@ -1441,7 +1453,6 @@ namespace MB.CPNT.Internal.LED
                                                                                 ProfileImportButtonClickRoutedEventArgs e)
         {
             ICLedConfig addedConfig = null;
-            ICLedConfig4MutliDev deserializedProduct = null;
 
             ProfileComboBox ucProfileComboBoxControl = null;
 
@@ -1451,10 +1462,11 @@ namespace MB.CPNT.Internal.LED
                 return;
             }
 
-            // Read and apply errors are logged and swallowed.
+            // Read and apply errors are logged and swallowed. The file holds one config, as the
+            // export writes it.
             try
             {
-                deserializedProduct = ICXmlGenerater.SerializeObjectFromXML<ICLedConfig4MutliDev>(e.NewFilePath);
+                addedConfig = ICXmlGenerater.SerializeObjectFromXML<ICLedConfig>(e.NewFilePath);
 
                 Configuration = addedConfig;
 
@@ -1734,17 +1746,16 @@ namespace MB.CPNT.Internal.LED
             // the new value
             ICLedConfig nextValue = null;
 
-            // Exceptions from the handler, including the hardware write, are swallowed and not
-            // logged.
+            // Exceptions from the handler, including the hardware write, are logged and swallowed.
             try
             {
                 nextValue = (ICLedConfig)args.NewValue;
 
                 myUserControl.HandleOnConfigurationPropertyChanged(nextValue);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                myUserControl.m_loger.Info(ex);
             }
         }
         #endregion

@@ -276,7 +276,7 @@ namespace MB.CPNT.Internal.LED
         #region IGBT_Usercontrol_Interface
         /// <summary>
         /// Makes the device given by the host the active one and loads its settings. Only calls for
-        /// the RGB LED function page are handled; device IDs above the device count are ignored.
+        /// the RGB LED function page are handled; device IDs from the device count up are ignored.
         /// </summary>
         public void SyncUI(UI_Ini_Device_Args_Class DevInfo)
         {
@@ -287,7 +287,7 @@ namespace MB.CPNT.Internal.LED
                 return;
             }
 
-            if (DevInfo.Device_ID > m_activeDevices.lstUsbDevices.Count)
+            if (DevInfo.Device_ID >= m_activeDevices.lstUsbDevices.Count)
             {
                 return;
             }
@@ -1011,6 +1011,12 @@ namespace MB.CPNT.Internal.LED
                 return;
             }
 
+            // No device had a profile entry (or none was found), so there are no settings to show.
+            if (Configuration == null)
+            {
+                return;
+            }
+
             // ActionIndex is still whatever was last set, for example by SyncUI, so this may not
             // be device 0.
             this.RetrieveProfileConfig(ProfileGroupSelection, ref pCurrentConfigs);
@@ -1056,6 +1062,12 @@ namespace MB.CPNT.Internal.LED
             bool bResult = false;
             ICLedConfig newConfig = null;
             List<ICLedConfig4MutliDev> pCurrentConfigs = null;
+
+            // No device had a profile entry, so there are no settings to reapply.
+            if (Configuration == null)
+            {
+                return bResult;
+            }
 
             bResult = this.RetrieveProfileConfig(ProfileGroupSelection, ref pCurrentConfigs);
             if (!bResult)
@@ -1954,15 +1966,16 @@ namespace MB.CPNT.Internal.LED
                 return;
             }
 
-            // Exceptions are swallowed here, including the ArgumentException from
+            // Exceptions are logged and swallowed here, including the ArgumentException from
             // Win32UpdateRgbControl, so assigning Configuration never throws to the caller.
             try
             {
                 newConfig = (ICLedConfig)args.NewValue;
                 me.HandleOnConfigurationPropertyChanged(newConfig);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                me.m_loger.Info(ex);
             }
         }
         #endregion

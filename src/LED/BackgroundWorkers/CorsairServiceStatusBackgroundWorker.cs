@@ -181,6 +181,7 @@ namespace MB.CPNT.Internal.LED.BackgroundWorkers
             if (controller.Status == ServiceControllerStatus.Running)
             {
                 isRunning = true;
+                controller.Dispose();
                 return isRunning;
             }
 
@@ -204,6 +205,7 @@ namespace MB.CPNT.Internal.LED.BackgroundWorkers
                 }
             }
 
+            controller.Dispose();
             return isRunning;
         }
 
