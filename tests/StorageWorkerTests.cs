@@ -99,6 +99,10 @@ namespace MB.CPNT.Internal.Tests
 
             Assert.NotNull(Run(new StorageWriteFirmwareBackgroundWorker(), new List<object> { drive, file }).Result);
             Assert.Equal(file, ICDiskDriveDetector.Instance.WrittenFirmware[0]);
+
+            // A write the drive refuses (here: no such file) is an error, not a result.
+            File.Delete(file);
+            Assert.IsType<InvalidOperationException>(Run(new StorageWriteFirmwareBackgroundWorker(), new List<object> { drive, file }).Error);
         }
 
         [Fact]
@@ -139,6 +143,9 @@ namespace MB.CPNT.Internal.Tests
             var progress = new List<int>();
             var completed = Run(new StorageWriteFirmwareBackgroundWorkerEx(), item, progress);
             SpinWait.SpinUntil(() => { lock (progress) return progress.Count == 6; }, 5000);
+            // The drive it describes is gone: the refused write is an error, not a result.
+            ICDiskDriveDetector.Instance.DiskDrives.Clear();
+            var refused = Run(new StorageWriteFirmwareBackgroundWorkerEx(), item);
             File.Delete(path);
 
             Assert.Null(completed.Error);
@@ -146,6 +153,7 @@ namespace MB.CPNT.Internal.Tests
             Assert.Equal(path, ICDiskDriveDetector.Instance.WrittenFirmware[4]);
             lock (progress)
                 Assert.Equal(new[] { 5, 20, 30, 40, 50, 100 }, progress.OrderBy(p => p));
+            Assert.IsType<InvalidOperationException>(refused.Error);
         }
     }
 }

@@ -114,7 +114,8 @@ namespace MB.CPNT.Internal.LED
         return;
       }
 
-      sSyncUIEvent = lstEventArgs;
+      // Each panel fills a list of its own, not the property's shared default.
+      sSyncUIEvent = lstEventArgs = new List<Device_Capability_Desp>();
       // The list goes through a local copy of the reference, so a new list assigned inside the
       // call is not written back to lstEventArgs. Only changes made to the list object itself
       // reach it.

@@ -134,7 +134,8 @@ namespace MB.CPNT.Internal.LED
                 return;
             }
 
-            tempDeviceInfo = lstEventArgs;
+            // Each panel fills a list of its own, not the property's shared default.
+            tempDeviceInfo = lstEventArgs = new List<Device_Capability_Desp>();
             UserControlConverter.GenerateRgbMemory(ref tempDeviceInfo);
             this.Loaded += DramEnePanel_Loaded;
         }

@@ -77,8 +77,8 @@ namespace MB.CPNT.Internal.LED
                 return;
             }
 
-            // Keep event flags.
-            var dinfoes = this.lstEventArgs;
+            // Keep event flags, in a list of this panel's own rather than the shared default.
+            var dinfoes = this.lstEventArgs = new List<Device_Capability_Desp>();
             // dinfoes is a local copy of the reference. Changes made inside the list reach
             // lstEventArgs, but a list replaced through ref would stay in the local.
             UserControlConverter.GenerateRgbMemory(ref dinfoes);

@@ -118,8 +118,8 @@ namespace MB.CPNT.Internal.LED
 
         /// <summary>
         /// Capability list passed by ref to UserControlConverter.GenerateRgbMemory in the
-        /// constructor; until a value is set, reads return the metadata's single default list,
-        /// which every panel shares.
+        /// constructor, which sets a list of the panel's own; until then, reads return the
+        /// metadata's single default list, which every panel shares.
         /// </summary>
         public static readonly DependencyProperty lstEventArgsProperty =
             DependencyProperty.Register("lstEventArgs", typeof(List<Device_Capability_Desp>), typeof(DramGenericPanel),
@@ -213,10 +213,10 @@ namespace MB.CPNT.Internal.LED
                 m_loger.Info("Init DramGenericPanel Objects is failed, it cause by spddump.exe or ycc dll not exist.");
                 return;
             }
-            // The getter marshals to the UI thread and waits; the list is then passed by ref, and
-            // a replacement list assigned by GenerateRgbMemory would change only this local, not
-            // the property.
-            result = lstEventArgs;
+            // Each panel fills a list of its own, not the property's shared default. It is passed
+            // by ref, and a replacement list assigned by GenerateRgbMemory would change only this
+            // local, not the property.
+            result = lstEventArgs = new List<Device_Capability_Desp>();
             UserControlConverter.GenerateRgbMemory(ref result);
             this.Loaded += DramGenericPanel_Loaded;
         }

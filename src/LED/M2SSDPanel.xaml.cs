@@ -151,7 +151,8 @@ namespace MB.CPNT.Internal.LED
                 return;
             }
 
-            eventArgs = lstEventArgs;
+            // Each panel fills a list of its own, not the property's shared default.
+            eventArgs = lstEventArgs = new List<Device_Capability_Desp>();
             UserControlConverter.GenerateRgbM2(ref eventArgs);
 
             Loaded += new RoutedEventHandler(M2SSDPanel_Loaded);

@@ -127,7 +127,8 @@ namespace MB.CPNT.Internal.LED
                 return;
             }
 
-            eventArgsList = lstEventArgs;
+            // Each panel fills a list of its own, not the property's shared default.
+            eventArgsList = lstEventArgs = new List<Device_Capability_Desp>();
             UserControlConverter.GenerateRgbUsbEnclosure(m_activeDevices.lstUsbDevices.Count, ref eventArgsList);
 
             this.Loaded += UsbMiscPanel_Loaded;

@@ -115,10 +115,10 @@ namespace MB.CPNT.Internal.LED
                 return;
             }
 
-            // The lstEventArgs getter reads the value through the dispatcher and waits for it. The
-            // list is then passed by reference, together with the number of discovered devices, to
-            // the converter.
-            Caps = this.lstEventArgs;
+            // Each panel fills a list of its own, not the property's shared default. The list is
+            // passed by reference, together with the number of discovered devices, to the
+            // converter.
+            Caps = this.lstEventArgs = new List<Device_Capability_Desp>();
             UserControlConverter.GenerateRgbUsbEnclosure(m_activeDevices.lstUsbDevices.Count, ref Caps);
 
             // Hooked only after a successful init, so UsbMiscPanel_Loaded can rely on the device

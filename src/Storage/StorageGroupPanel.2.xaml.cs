@@ -99,7 +99,8 @@ namespace MB.CPNT.Internal.Storage
 
             this.IsEnabled = true;
 
-            // 建構StorageGroupPanel的時後，會做過一次UI的繪製，先清空事件清單。
+            // 建構StorageGroupPanel的時後，會做過一次UI的繪製，先清空事件清單。 Each panel gets a list of its own.
+            lstEventArgs = new List<Device_Capability_Desp>();
             if (lstEventArgs.Count > 0) {
                 lstEventArgs.Clear();
             }
@@ -852,7 +853,7 @@ namespace MB.CPNT.Internal.Storage
                 ToUpdateItemInfo4CompareDiskInfoWithUpdateInfo(sourceDiskDriveInfo, sourceFirmwareUpdateInfos, ref deviceUpdateItemInfos, ref deviceNotUpdateItemInfos);
             }
 
-            if (sourceDiskDriveInfo.Count != deviceNotUpdateItemInfos.Count) {
+            if (sourceDiskDriveInfo.Count != deviceNotUpdateItemInfos.Count + deviceUpdateItemInfos.Count) {
                 ToUpdateItemInfo4Summary(sourceDiskDriveInfo, ref deviceNotUpdateItemInfos);
             }
 
@@ -1395,7 +1396,7 @@ namespace MB.CPNT.Internal.Storage
                             this.m_loger.Debug(warningMessage);
 
                             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => {
-                                this.ConvertListPassthrough("FirmwareUpdateTable");
+                                _ = this.AsyncSendUpdatesList();
                             }));
                         }
                         break;

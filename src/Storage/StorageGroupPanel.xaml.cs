@@ -51,9 +51,8 @@ namespace MB.CPNT.Internal.Storage
 										new PropertyMetadata("en-US"));
 
         /// <summary>
-        /// The default list in this metadata is one object, used by every StorageGroupPanel that
-        /// never assigns its own value, so the constructor's Clear and GenerateStorage calls act on
-        /// that same list.
+        /// The default list in this metadata is one object, shared by every StorageGroupPanel that
+        /// never assigns its own value; the constructor gives each panel a list of its own.
         /// </summary>
         public static readonly DependencyProperty lstEventArgsProperty =
             DependencyProperty.Register(nameof(lstEventArgs),
@@ -125,8 +124,7 @@ namespace MB.CPNT.Internal.Storage
 		/// </summary>
 		public List<Device_Capability_Desp> lstEventArgs
         {
-            // Returns the dependency-property value, which is the shared default list unless a
-            // list was assigned.
+            // Returns the dependency-property value: the panel's own list, set in the constructor.
             get { return (List<Device_Capability_Desp>)GetValue(lstEventArgsProperty); }
             set { SetValue(lstEventArgsProperty, value); }
         }
@@ -168,8 +166,8 @@ namespace MB.CPNT.Internal.Storage
 			TrackInfo = new StorageIGBTTrackInfo();
 			this.IsEnabled = true;
 
-			// Empties the shared default list before GenerateStorage refills it, so entries from
-			// an earlier panel instance do not remain.
+			// Each panel gets a list of its own, so GenerateStorage fills none of another panel's.
+			this.lstEventArgs = new List<Device_Capability_Desp>();
 			if (this.lstEventArgs.Count > 0)
 			{
 				this.lstEventArgs.Clear();
@@ -276,11 +274,10 @@ namespace MB.CPNT.Internal.Storage
 							dbgTxt = string.Format("SyncUI > Cap_Update > Query.(FunctionPage = {0})", DevInfo.FunctionPage.ToString());
 							m_loger.Debug(dbgTxt);
 
-							// ConvertListPassthrough runs on the UI thread, synchronously, so that
-							// thread waits for the drive query and the firmware-table download
-							// before it handles other work.
+							// The drive query and the firmware-table download run on a pool thread
+							// (AsyncSendUpdatesList), so the UI thread is not held while they run.
 							Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new System.Action(() => {
-								ConvertListPassthrough("FirmwareUpdateTable");
+								_ = AsyncSendUpdatesList();
 							}));
 						}
 						else if (String.Compare(tmpValue1, "Update_List", false, usCulture) == 0)
@@ -1958,10 +1955,10 @@ namespace MB.CPNT.Internal.Storage
 				ToUpdateItemInfo4CompareDiskInfoWithUpdateInfo(sourceDiskDriveInfo, sourceFirmwareUpdateInfos, ref updateItems, ref notUpdateItems);
 			}
 
-			// For example, with 2 drives and 1 updatable, the up-to-date list holds 1 entry, so it
-			// is rebuilt with both drives. With 0 updatable it holds 2 and is kept. With an empty
-			// table it holds 0, and every drive is added.
-			if (sourceDiskDriveInfo.Count != notUpdateItems.Count)
+			// For example, with 2 drives and 1 updatable, the up-to-date list holds the other one
+			// and is kept. With an empty table no drive is placed, and every drive is added to the
+			// up-to-date list.
+			if (sourceDiskDriveInfo.Count != notUpdateItems.Count + updateItems.Count)
 			{
 				//
 				// 然後，顯示快閃記憶體硬體資訊到前端
@@ -2969,9 +2966,10 @@ namespace MB.CPNT.Internal.Storage
 				pCurrentStorageInfos.Add("DiskCount", tmpList.ToString(CultureInfo.InvariantCulture));
 				DiskDriveInfoToString(infos, ref pCurrentStorageInfos);
 			}
-			catch
+			catch (Exception ex)
 			{
-				// Do nothing
+				// Only the header keys stay, as with no drive; the cause is logged.
+				m_loger?.Error(ex, "Reading the disk information is failed.");
 			}
 		}
 		/// <summary>

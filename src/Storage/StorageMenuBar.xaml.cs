@@ -33,7 +33,7 @@ namespace MB.CPNT.Internal.Storage
             DependencyProperty.Register("DeviceCapability", typeof(Device_Capability_Desp), typeof(StorageMenuBar),
                 new PropertyMetadata(new Device_Capability_Desp(), new PropertyChangedCallback(OnDeviceCapabilityPropertyChanged)));
         public static readonly DependencyProperty ItemsProperty =
-            DependencyProperty.Register("Items", typeof(List<ICStorageDiskDriveInfo>), typeof(StorageMenuBar), new PropertyMetadata(new List<ICStorageDiskDriveInfo>()));
+            DependencyProperty.Register("Items", typeof(List<ICStorageDiskDriveInfo>), typeof(StorageMenuBar), new PropertyMetadata(new List<ICStorageDiskDriveInfo>(), new PropertyChangedCallback(OnItemsPropertyChanged)));
         /// <summary>
         /// -1 means no disk is selected. WPF runs the change callback only when the new value
         /// differs from the old one, and the rescan and click handlers depend on that.
@@ -44,6 +44,8 @@ namespace MB.CPNT.Internal.Storage
         public StorageMenuBar()
         {
             InitializeComponent();
+            // Each bar holds a list of its own, not the property's shared default.
+            Items = new List<ICStorageDiskDriveInfo>();
             if (Items.Count > 0)
             {
                 Items.Clear();
@@ -141,6 +143,8 @@ namespace MB.CPNT.Internal.Storage
             RetrieveDiskDriveInfoByInformation(sourceDictionary, ref destinationInfos);
             if (destinationInfos.Count == 0)
             {
+                // No disks now: the buttons of the earlier ones go too.
+                HandleOnItemsPropertyChanged(Items);
                 return;
             }
             foreach (var info in destinationInfos.OrderBy(o => o.IdentifyDeviceData.PhysicalAddress).ToList())

@@ -293,8 +293,12 @@ namespace MB.CPNT.Internal.Storage
 
             if (savePanel.ShowDialog() == true)
             {
-                // The list is copied so the write works on a snapshot of the rows.
-                this.WriteToCsvFile(savePanel.FileName, this.Items.ToList<ICStorageSmartAttribute>());
+                // The list is copied so the write works on a snapshot of the rows. A failed write
+                // names the file that was not saved.
+                if (!this.WriteToCsvFile(savePanel.FileName, this.Items.ToList<ICStorageSmartAttribute>()))
+                {
+                    MessageBox.Show(savePanel.FileName, this.SaveButtonContent, MessageBoxButton.OK, MessageBoxImage.Error);
+                }
             }
         }
         /// <summary>

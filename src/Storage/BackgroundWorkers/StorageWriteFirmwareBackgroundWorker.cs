@@ -18,9 +18,8 @@ namespace MB.CPNT.Internal.Storage.BackgroundWorkers
             this.DoWork += StorageWriteFirmwareBackgroundWorker_DoWork;
         }
         /// <summary>
-        /// Returns null when building the request, the event or its JSON fails. After the device
-        /// call, both branches return the same value, so a non-null result does not show that
-        /// Get_SetCapability returned true.
+        /// Returns null when building the request, the event or its JSON fails. A write the device
+        /// refuses throws, as a failed secure erase does, so it reaches the caller through Error.
         /// </summary>
         private Device_Capability_Desp Win32UpdateFirmware(ICStorageDiskDriveInfo targetDiskDrive, string targetDiskDriveFirmwareFilePath)
         {
@@ -42,7 +41,7 @@ namespace MB.CPNT.Internal.Storage.BackgroundWorkers
                 return _hardwareCapabilityDesp;
 
             if (!ICDiskDriveDetector.Instance.Get_SetCapability(_getUiEventJsonString, out _hardwareCapabilityDesp))
-                return _hardwareCapabilityDesp;
+                throw new InvalidOperationException();
 
             return _hardwareCapabilityDesp;
         }

@@ -69,8 +69,9 @@ namespace MB.CPNT.Internal.Storage.BackgroundWorkers
             this.ReportProgress(_downloadProgress);
             Thread.Sleep(_minSleepTime);
 
+            // A refused write throws, so it reaches the completion handler through Error.
             if (!_diskDetector.Get_SetCapability(_getUiEventJsonString, out _hardwareCapabilityDesp))
-                return _hardwareCapabilityDesp;
+                throw new InvalidOperationException();
 
             return _hardwareCapabilityDesp;
         }
