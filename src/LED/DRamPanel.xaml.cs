@@ -788,9 +788,9 @@ namespace MB.CPNT.Internal.LED
             }
 
             try {
-                ManagementObjectSearcher fooSearcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_PhysicalMemory");
+                ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_PhysicalMemory");
 
-                foreach (ManagementObject queryObj in fooSearcher.Get()) {
+                foreach (ManagementObject queryObj in searcher.Get()) {
                     var sourceInfo = new UleRamModuleInformation("", "");
                     sourceInfo.Manufacture = Convert.ToString(queryObj["Manufacturer"]);
                     sourceInfo.PartNumber = Convert.ToString(queryObj["PartNumber"]);
@@ -876,11 +876,11 @@ namespace MB.CPNT.Internal.LED
                         break;
                     }
 
-                    var perfix = item.PartNumber.ToLower().Trim().Substring(0, 3);
-                    if (perfix == "cmr") {
+                    var prefix = item.PartNumber.ToLower().Trim().Substring(0, 3);
+                    if (prefix == "cmr") {
                         bRetVal = false;
                         continue;
-                    } else if (perfix == "cmw" || perfix == "cmt" || perfix == "cmh") {
+                    } else if (prefix == "cmw" || prefix == "cmt" || prefix == "cmh") {
                         bRetVal = true;
                         break;
                     }

@@ -435,16 +435,16 @@ namespace MB.CPNT.Internal.LED
         private bool GetDramInfo()
         {
             bool bRet = false;
-            ICLedOverallDetail sysInfomation = null;
+            ICLedOverallDetail sysInformation = null;
 
-            this.Win32RetrieveInformation(null, out sysInfomation);
+            this.Win32RetrieveInformation(null, out sysInformation);
 
-            if (sysInfomation == null)
+            if (sysInformation == null)
             {
                 return bRet;
             }
 
-            this.DeviceInfo = (ICLedOverallDetail)sysInfomation.Clone();
+            this.DeviceInfo = (ICLedOverallDetail)sysInformation.Clone();
             bRet = true;
 
             return bRet;
@@ -1309,7 +1309,7 @@ namespace MB.CPNT.Internal.LED
 
                 // One call per DIMM, each carrying LedCount colors taken from the area brushes.
                 // sourceArgs supplies only the mode, brightness and speed, not its LedColor0.
-                this.m_devMgmnt.MemENESetLedEffect((int)effectMode, i, colors, sourceArgs.BrightnessLv, sourceArgs.SpeedLv);
+                this.m_devMgmnt.MemENESetLedEffect(effectMode, i, colors, sourceArgs.BrightnessLv, sourceArgs.SpeedLv);
             }
         }
 

@@ -785,7 +785,7 @@ namespace MB.CPNT.Internal.LED
         private static string GetSzParamValue(string szMsg1)
         {
             return JsonConvert.DeserializeObject<JArray>(
-                    ((JObject)JsonConvert.DeserializeObject<JObject>(szMsg1))["Ext_Desp"]
+                    JsonConvert.DeserializeObject<JObject>(szMsg1)["Ext_Desp"]
                     .ToString()).FirstOrDefault(item => item["Key"]?.ToString() == "szParam")?["Value"]?.ToString();
         }
 
@@ -880,7 +880,7 @@ namespace MB.CPNT.Internal.LED
         /// </summary>
         private bool InitRamObjects()
         {
-            List<UleRamModuleInformation> inrtenalInfo = new List<UleRamModuleInformation>();
+            List<UleRamModuleInformation> internalInfo = new List<UleRamModuleInformation>();
             string str = string.Empty;
 
             m_devMgmnt = PeripheralDeviceManagement.CreateInstance("");
@@ -1419,7 +1419,7 @@ namespace MB.CPNT.Internal.LED
 
 
             string m_ReportInfoStr = String.Format("Brightness={0}, Speed={1}, Mode={2}",
-                args.BrightnessLv, args.SpeedLv, (ICLightingEffectModes)args.EffectMode);
+                args.BrightnessLv, args.SpeedLv, args.EffectMode);
                                                    
 
             // Configuration, not args, is written; when this runs from the property callback both
@@ -1864,9 +1864,9 @@ namespace MB.CPNT.Internal.LED
         /// </summary>
         private void Win32RetrieveInformation(ICLedInputArgs sourceArgs, out ICLedOverallDetail destinationInfo)
         {
-            UleMemDeviceVendor vendor = (UleMemDeviceVendor)0;
-            ICLedDeviceTypes deviceType = (ICLedDeviceTypes)0;
-            ICLightingSupportMode supportMode = (ICLightingSupportMode)0;
+            UleMemDeviceVendor vendor = UleMemDeviceVendor.Unknown;
+            ICLedDeviceTypes deviceType = ICLedDeviceTypes.ICLedUnknown;
+            ICLightingSupportMode supportMode = ICLightingSupportMode.None;
             ICLedMemoryInfo memoryInfo = new ICLedMemoryInfo();
 
             destinationInfo = null;

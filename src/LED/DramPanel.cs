@@ -286,11 +286,11 @@ namespace MB.CPNT.Internal.LED
             {
                 // The same JSON is read again as a Message. Its szCmd and szParam properties are
                 // matched to JSON keys by name, and other keys such as FunctionPage are ignored.
-                var Conmmand_Temp = JsonConvert.DeserializeObject<Message>(UI_Ini_Device_Args_string);
+                var command = JsonConvert.DeserializeObject<Message>(UI_Ini_Device_Args_string);
 
                 // A missing or empty szParam ends the request with the empty result, so commands
                 // without a parameter never reach a page.
-                if (Conmmand_Temp == null || string.IsNullOrEmpty(Conmmand_Temp.szParam))
+                if (command == null || string.IsNullOrEmpty(command.szParam))
                 {
                     m_loger.Info("DramPanel szParamValue is NULL.");
                     return result;
@@ -300,16 +300,16 @@ namespace MB.CPNT.Internal.LED
                 {
                     m_loger.Info($"DramPanel SyncWebUI Vendor: {DeviceInfo.Vendor}");
                 }
-                m_loger.Info($"DramPanel SyncWebUI szCmd:" + Conmmand_Temp.szCmd);
-                m_loger.Info($"DramPanel SyncWebUI szParam: " + Conmmand_Temp.szParam);
+                m_loger.Info($"DramPanel SyncWebUI szCmd:" + command.szCmd);
+                m_loger.Info($"DramPanel SyncWebUI szParam: " + command.szParam);
                 // Only an szCmd equal to set_generic, compared case-sensitively, goes to the
                 // generic page. Every other command goes to the ENE page, including a null szCmd,
                 // because null never compares equal.
-                if (string.Compare(Conmmand_Temp.szCmd, "set_generic") == 0)
+                if (string.Compare(command.szCmd, "set_generic") == 0)
                 {
                     //Sometimes, when we just reset the device and immediately send a command (e.g., browser page refresh or reconnection), but the initialization of m_genericDramPanel has not yet finished, the object is still null, causing a failure or no response. can cause a failure or no response.
                     if (m_genericDramPanel != null)
-                        m_genericDramPanel.SyncWebUI(Conmmand_Temp.szParam);
+                        m_genericDramPanel.SyncWebUI(command.szParam);
                     else
                         m_loger.Info("DramPanel SyncWebUI set_generic: m_genericDramPanel is null (init may be in progress).");
                 }
@@ -317,7 +317,7 @@ namespace MB.CPNT.Internal.LED
                 {
                     //Sometimes, when we just reset the device and immediately send a command (e.g., browser page refresh or reconnection), but the initialization of m_eneDramPanel has not yet finished, the object is still null, causing a failure or no response. can cause a failure or no response.
                     if (m_eneDramPanel != null)
-                        m_eneDramPanel.SyncWebUI(Conmmand_Temp.szParam);
+                        m_eneDramPanel.SyncWebUI(command.szParam);
                     else
                         m_loger.Info("DramPanel SyncWebUI ENE: m_eneDramPanel is null (init may be in progress).");
                 }
@@ -460,7 +460,7 @@ namespace MB.CPNT.Internal.LED
 
             // The x format gives lowercase hex without padding; for example message 255 is logged
             // as 0xff.
-            string msg = $"Message_handler mesaage = 0x{message:x}";
+            string msg = $"Message_handler message = 0x{message:x}";
             m_loger.Info(msg);
             // These three values are passed to the page on the calling thread, so the page has
             // handled them before this method returns. All other values are queued to the

@@ -96,13 +96,13 @@ namespace MB.CPNT.Internal.LED
         {
             get
             {
-                int currnet_index = 0;
-                currnet_index = UcProfileComboBox.SelectedIndex;
-                if (currnet_index < 0)
+                int currentIndex = 0;
+                currentIndex = UcProfileComboBox.SelectedIndex;
+                if (currentIndex < 0)
                 {
                     return null;
                 }
-                return UcProfileComboBox.Configurations[currnet_index];
+                return UcProfileComboBox.Configurations[currentIndex];
             }
         }
 

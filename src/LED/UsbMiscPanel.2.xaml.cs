@@ -757,7 +757,7 @@ namespace MB.CPNT.Internal.LED
         /// </summary>
         private void HandleOnConfigurationPropertyChanged(ICLedConfig args)
         {
-            UiPatterns tmpUiPattren = UiPatterns.Type_Pulse;
+            UiPatterns tmpUiPattern = UiPatterns.Type_Pulse;
 
             bool bEnableEventHandler = false;
 
@@ -775,8 +775,8 @@ namespace MB.CPNT.Internal.LED
             EnableEventHandler4Pattern_ButUserControl(bEnableEventHandler);
             EnableEventHandler4BrightnessAndSpeed(bEnableEventHandler);
 
-            tmpUiPattren = PatternConverter.ToGenUiPattern(args.EffectMode);
-            Pattern_Obj.Set_But_Selected((int)tmpUiPattren);
+            tmpUiPattern = PatternConverter.ToGenUiPattern(args.EffectMode);
+            Pattern_Obj.Set_But_Selected((int)tmpUiPattern);
 
             B_Args.Value = args.BrightnessLv;
             S_Args.Value = args.SpeedLv;

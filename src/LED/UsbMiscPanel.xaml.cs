@@ -415,7 +415,7 @@ namespace MB.CPNT.Internal.LED
             // sent unchanged to the flagged devices.
             if(((byte)((uiColor >>24) & 0xFF)) == 0x45)
             {
-                ICLedConfig conf = new ICLedConfig(){ BrightnessLv = (int)9, SpeedLv = (int)5,  EffectMode = ICLightingEffectModes.Breath };
+                ICLedConfig conf = new ICLedConfig(){ BrightnessLv = 9, SpeedLv = 5,  EffectMode = ICLightingEffectModes.Breath };
                 Win32UpdateRgbControl(conf);
             }
             else
@@ -1230,7 +1230,7 @@ namespace MB.CPNT.Internal.LED
             }
             else
             {
-                if (Configuration.LedColor0 == 0 || Configuration.LedColor0 == ((UInt32)0xff000000))
+                if (Configuration.LedColor0 == 0 || Configuration.LedColor0 == 0xff000000)
                 {
                     if (Configuration.LedColor1 != 0)
                     {
