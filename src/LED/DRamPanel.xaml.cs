@@ -1284,7 +1284,7 @@ namespace MB.CPNT.Internal.LED
             // These two message values are handed to the panel synchronously on the caller's
             // thread, so the panel sees them before this method returns. All other messages are
             // queued to the dispatcher.
-            if (message != 0xF060 && message != 0x0004) {
+            if (message != (int)WindowMessage.SC_CLOSE && message != (int)WindowMessage.PBT_APMSUSPEND) {
                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() =>
                 {
                     switch (DeviceInfo.Vendor)

@@ -2799,7 +2799,7 @@ namespace MB.CPNT.Internal.LED
                     {
                         // A one-shot timer defers the reapply by one second, and each resume
                         // starts its own timer.
-                        StartPowerResumeTimer(TimeSpan.FromMilliseconds(1000));
+                        StartPowerResumeTimer(TimeSpan.FromMilliseconds(SystemEventParameter.VAL_POWER_RESUME_INTERVAL_MS));
                     }
                 }
                 else if (wParamInt == (int)WindowMessage.PBT_APMSUSPEND)
@@ -2862,7 +2862,7 @@ namespace MB.CPNT.Internal.LED
             if (wParamInt == (int)WindowMessage.PBT_APMRESUMESUSPEND)
             {
                 m_loger.Info("DRAM ENE Message_handler PBT_APMRESUMESUSPEND is enter");
-                StartPowerResumeTimer(TimeSpan.FromMilliseconds(1000));
+                StartPowerResumeTimer(TimeSpan.FromMilliseconds(SystemEventParameter.VAL_POWER_RESUME_INTERVAL_MS));
             }
             else if (wParamInt == (int)WindowMessage.PBT_APMSUSPEND)
             {

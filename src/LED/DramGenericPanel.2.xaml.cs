@@ -872,7 +872,7 @@ namespace MB.CPNT.Internal.LED
                     {
                         // The restore runs 1000 ms after resume rather than at once, through a
                         // one-shot timer.
-                        StartPowerResumeTimer(TimeSpan.FromMilliseconds(1000));
+                        StartPowerResumeTimer(TimeSpan.FromMilliseconds(SystemEventParameter.VAL_POWER_RESUME_INTERVAL_MS));
                     }
                     return;
                 }
@@ -929,7 +929,7 @@ namespace MB.CPNT.Internal.LED
             if (iMsgID == PBT_APMRESUMESUSPEND)
             {
                 //根据电源恢复状态来执行相应的处理
-                StartPowerResumeTimer(TimeSpan.FromMilliseconds(1000));
+                StartPowerResumeTimer(TimeSpan.FromMilliseconds(SystemEventParameter.VAL_POWER_RESUME_INTERVAL_MS));
                 return;
             }
             else if (iMsgID == PBT_APMSUSPEND)

@@ -662,7 +662,7 @@ namespace MB.CPNT.Internal.LED
                     {
                         // The restore waits on a DispatcherTimer instead of running at once; in
                         // sync-all mode the next SyncRGB colour sets the modules instead.
-                        StartPowerResumeTimer(TimeSpan.FromMilliseconds(1000));
+                        StartPowerResumeTimer(TimeSpan.FromMilliseconds(SystemEventParameter.VAL_POWER_RESUME_INTERVAL_MS));
                     }
                     
                 }
@@ -732,7 +732,7 @@ namespace MB.CPNT.Internal.LED
             wParamInt32 = wParam.ToInt32();
             if (wParamInt32 == PBT_APMRESUMESUSPEND)
             {
-                StartPowerResumeTimer(TimeSpan.FromMilliseconds(1000));
+                StartPowerResumeTimer(TimeSpan.FromMilliseconds(SystemEventParameter.VAL_POWER_RESUME_INTERVAL_MS));
             }
             else if (wParamInt32 == PBT_APMSUSPEND)
             {

@@ -465,7 +465,7 @@ namespace MB.CPNT.Internal.LED
             // These three values are passed to the page on the calling thread, so the page has
             // handled them before this method returns. All other values are queued to the
             // dispatcher.
-            if (message == 0xF060 || message == 0x0004 || message == 0x0218)
+            if (message == (int)WindowMessage.SC_CLOSE || message == (int)WindowMessage.PBT_APMSUSPEND || message == (int)WindowMessage.WM_POWERBROADCAST)
             {
                 switch (this.DeviceInfo.Vendor)
                 {

@@ -297,22 +297,20 @@ namespace MB.CPNT.Internal.LED
             m_loger.Info("M2 SSD Message_handler is enter");
             switch (message)
             {
-                case 0xF060:
+                case (int)WindowMessage.SC_CLOSE:
                     {
                         SettingsByPowerResume();
                         break;
                     }
-                // WM_POWERBROADCAST
-                case 0x0218:
+                case (int)WindowMessage.WM_POWERBROADCAST:
                     {
                         switch (wParam.ToInt32())
                         {
-                            // PBT_APMRESUMEAUTOMATIC
-                            case 0x0007:
+                            case (int)WindowMessage.PBT_APMRESUMESUSPEND:
                                 {
                                     // A resume is not applied at once. A one-shot timer reapplies
                                     // the selected profile 1000 ms later on the UI thread.
-                                    StartPowerResumeTimer(TimeSpan.FromMilliseconds(1000));
+                                    StartPowerResumeTimer(TimeSpan.FromMilliseconds(SystemEventParameter.VAL_POWER_RESUME_INTERVAL_MS));
                                     break;
                                 }
                         }

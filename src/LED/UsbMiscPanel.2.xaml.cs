@@ -330,7 +330,7 @@ namespace MB.CPNT.Internal.LED
             const int PBT_APMRESUMESUSPEND = 0x0007;
 
             // This message restores the stored settings at once, without the resume delay.
-            if (wmsg == 0xF060)
+            if (wmsg == (int)WindowMessage.SC_CLOSE)
             {
                 SetupMiscSettingsByPowerResume();
             }

@@ -476,7 +476,7 @@ namespace MB.CPNT.Internal.LED
         }
 
         /// <summary>
-        /// Reacts to window messages the host forwards. A message value of 0xF060 reapplies the
+        /// Reacts to window messages the host forwards. An SC_CLOSE message reapplies the
         /// stored settings at once. A resume notification reapplies them after a one-second delay.
         /// </summary>
         public void Message_handler(Int32 message, IntPtr wParam, IntPtr lParam)
@@ -485,7 +485,7 @@ namespace MB.CPNT.Internal.LED
             const int PBT_APMRESUMESUSPEND = 0x0007;
 
             m_loger.Info("Usb Misc Message_handler is enter");
-            if (message == 0xF060)
+            if (message == (int)WindowMessage.SC_CLOSE)
             {
                 SetupMiscSettingsByPowerResume();
             }
@@ -499,7 +499,7 @@ namespace MB.CPNT.Internal.LED
                     // power events are ignored.
                     if (wParam.ToInt32() == PBT_APMRESUMESUSPEND)
                     {
-                        StartPowerResumeTimer(TimeSpan.FromMilliseconds(1000));
+                        StartPowerResumeTimer(TimeSpan.FromMilliseconds(SystemEventParameter.VAL_POWER_RESUME_INTERVAL_MS));
                     }
                     break;
                 #endregion
