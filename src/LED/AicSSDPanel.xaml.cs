@@ -1180,7 +1180,7 @@ namespace MB.CPNT.Internal.LED
     private void UcProfileComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
       ProfileComboBox sComponent = null;
-      int nCounters = 0;
+      int currentIndex = 0;
 
       sComponent = sender as ProfileComboBox;
       if (sComponent == null)
@@ -1199,10 +1199,10 @@ namespace MB.CPNT.Internal.LED
       if (e.RemovedItems.Count == 0 &&
           e.AddedItems.Count > 0)
       {
-        nCounters = sComponent.Configurations.IndexOf(e.AddedItems[0] as ICFileInfoIndex);
-        if (UcProfileComboBox.SelectedIndex != nCounters)
+        currentIndex = sComponent.Configurations.IndexOf(e.AddedItems[0] as ICFileInfoIndex);
+        if (UcProfileComboBox.SelectedIndex != currentIndex)
         {
-          UcProfileComboBox.SelectedIndex = nCounters;
+          UcProfileComboBox.SelectedIndex = currentIndex;
         }
       }
       else

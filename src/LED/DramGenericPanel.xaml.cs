@@ -1612,24 +1612,24 @@ namespace MB.CPNT.Internal.LED
         private void UserControl1_OnPatternChange(object sender, Pattern_But_Usercontrol.PatternEvent e)
         {
             int type = e.Pattern_Type;
-            ICLightingEffectModes aring = ICLightingEffectModes.Undefined;
+            ICLightingEffectModes effectMode = ICLightingEffectModes.Undefined;
 
             if (Configuration == null) { return; }
             if ((m_devMgmnt != null) && m_devMgmnt.IsSupported)
             {
-                if (DeviceInfo.SupportMode == ICLightingSupportMode.All2) { aring = PatternConverter.ToIteLedMode(type); }
-                else if (DeviceInfo.SupportMode == ICLightingSupportMode.All3) { aring = PatternConverter.ToIteW3SmallLedMode(type); }
-                else { aring = (ICLightingEffectModes)PatternConverter.ToLibLedMode(type); }
+                if (DeviceInfo.SupportMode == ICLightingSupportMode.All2) { effectMode = PatternConverter.ToIteLedMode(type); }
+                else if (DeviceInfo.SupportMode == ICLightingSupportMode.All3) { effectMode = PatternConverter.ToIteW3SmallLedMode(type); }
+                else { effectMode = (ICLightingEffectModes)PatternConverter.ToLibLedMode(type); }
             }
-            EnableUI4ColorPicker(aring);
-            EnableUI4BrightnessAndSpeed(aring);
-            Configuration.EffectMode = aring;
+            EnableUI4ColorPicker(effectMode);
+            EnableUI4BrightnessAndSpeed(effectMode);
+            Configuration.EffectMode = effectMode;
             // Disable parks the colour in LedColor1 and zeroes LedColor0: with LedColor0
             // 0x00FF0000, OFF gives LedColor0 0 and LedColor1 0x00FF0000, and a following STATIC
             // finds LedColor0 empty, restores 0x00FF0000 and clears LedColor1. Pressing OFF twice
             // keeps the parked colour because LedColor0 is already 0, and 0xff000000 also counts
             // as empty.
-            if (aring == ICLightingEffectModes.Disable)
+            if (effectMode == ICLightingEffectModes.Disable)
             {
                 if (Configuration.LedColor0 != 0)
                 {

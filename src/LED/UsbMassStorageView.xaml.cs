@@ -70,14 +70,14 @@ namespace MB.CPNT.Internal.LED
         /// </summary>
         private static void OnLightPatternPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            UsbMassStorageView CpDisplayControl = null;
+            UsbMassStorageView theControl = null;
             UsbMiscLightPatterns newLightPattern = UsbMiscLightPatterns.None;
 
             // The callback is static and shared by all instances, so the target control comes from
             // obj. Any other object type is ignored.
-            CpDisplayControl = obj as UsbMassStorageView;
+            theControl = obj as UsbMassStorageView;
 
-            if (CpDisplayControl == null)
+            if (theControl == null)
             {
                 return;
             }
@@ -91,9 +91,9 @@ namespace MB.CPNT.Internal.LED
                 newLightPattern = (UsbMiscLightPatterns)args.NewValue;
 
                
-                CpDisplayControl.HandleOnLightPatternPropertyChanged(newLightPattern);
+                theControl.HandleOnLightPatternPropertyChanged(newLightPattern);
             }
-            catch (Exception who)
+            catch (Exception ex)
             {
                
             }
@@ -105,12 +105,12 @@ namespace MB.CPNT.Internal.LED
         /// </summary>
         private static void OnDisplayLocationPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            UsbMassStorageView CpDisplayControl = null;
+            UsbMassStorageView theControl = null;
             Dock newDisplayLocation = Dock.Top;
 
-            CpDisplayControl = obj as UsbMassStorageView;
+            theControl = obj as UsbMassStorageView;
 
-            if (CpDisplayControl == null)
+            if (theControl == null)
             {
                 return;
             }
@@ -119,9 +119,9 @@ namespace MB.CPNT.Internal.LED
             {
                 newDisplayLocation = (Dock)args.NewValue;
 
-                CpDisplayControl.HandleOnDisplayLocationPropertyChanged(newDisplayLocation);
+                theControl.HandleOnDisplayLocationPropertyChanged(newDisplayLocation);
             }
-            catch (Exception who)
+            catch (Exception ex)
             {
             }
         }
