@@ -302,9 +302,9 @@ namespace MB.CPNT.Internal.Storage
             string yesButtonText = string.Empty;
             string noButtonText = string.Empty;
             
-            StorageText.GetSecureEraseWarningText(this, out messageBoxText, out caption);
+            StorageText.GetSecureEraseWarningText(this, out caption, out messageBoxText);
             StorageText.GetSecureEraseWarningButtonText(this, out yesButtonText, out noButtonText);
-            return ShowInternalMessageBox(messageBoxText, caption, MessageBoxButton.YesNo, MessageBoxImage.Warning, yesButtonText, noButtonText);
+            return ShowInternalMessageBox(caption, messageBoxText, MessageBoxButton.YesNo, MessageBoxImage.Warning, yesButtonText, noButtonText);
         }
 
         private MessageBoxResult ShowSecureEraseResultMessageBox(bool bSecureEraseSuccess)
@@ -314,8 +314,8 @@ namespace MB.CPNT.Internal.Storage
             string yesButtonText = string.Empty;
             string noButtonText = string.Empty;
             
-            StorageText.GetSecureEraseResultText(this, bSecureEraseSuccess, out messageBoxText, out caption);
-            return ShowInternalMessageBox(messageBoxText, caption, MessageBoxButton.OK, MessageBoxImage.Asterisk, yesButtonText, noButtonText);
+            StorageText.GetSecureEraseResultText(this, bSecureEraseSuccess, out caption, out messageBoxText);
+            return ShowInternalMessageBox(caption, messageBoxText, MessageBoxButton.OK, MessageBoxImage.Asterisk, yesButtonText, noButtonText);
         }
 
         private MessageBoxResult ShowInternalMessageBox(string caption, string messageBoxText, MessageBoxButton button, MessageBoxImage icon, string yesButtonText, string noButtonText)
@@ -581,7 +581,7 @@ namespace MB.CPNT.Internal.Storage
             }
             
             uiArgsJson = StorageGenerater.ToJsonString(uiArgsClass);
-            if (string.IsNullOrEmpty(uiArgsJson) || string.IsNullOrEmpty(uiArgsJson)) {
+            if (string.IsNullOrEmpty(uiArgsJson)) {
                 return responseDeviceCapabilityDescription;
             }
 
@@ -618,7 +618,7 @@ namespace MB.CPNT.Internal.Storage
             }
 
             uiArgsJson = StorageGenerater.ToJsonString(uiArgsClass);
-            if (string.IsNullOrEmpty(uiArgsJson) || string.IsNullOrEmpty(uiArgsJson)) {
+            if (string.IsNullOrEmpty(uiArgsJson)) {
                 return responseDeviceCapabilityDescription;
             }
 
@@ -656,7 +656,7 @@ namespace MB.CPNT.Internal.Storage
             }
 
             uiArgsJson = StorageGenerater.ToJsonString(uiArgsClass);
-            if (string.IsNullOrEmpty(uiArgsJson) || string.IsNullOrEmpty(uiArgsJson)) {
+            if (string.IsNullOrEmpty(uiArgsJson)) {
                 return;
             }
 
@@ -708,7 +708,7 @@ namespace MB.CPNT.Internal.Storage
             return Task.Factory.StartNew(() => ConvertListPassthrough(str));
         }
         
-        private string ConvertListPassthrough(string para1)
+        private string ConvertListPassthrough(string tag)
         {
             List<Device_Capability_Desp> diskDriveInfo = null;
             List<ICStorageDiskDriveInfo> pCurrentInfos = null;
@@ -718,7 +718,7 @@ namespace MB.CPNT.Internal.Storage
             this.RetrieveDiskDriveInfo(ref pCurrentInfos);
             if (0 == pCurrentInfos.Count) {
                 this.m_loger.Debug("No device detected.");
-                return para1;
+                return tag;
             }
 
             pFirmwareAvailableInfos = new List<ICStorageFirmwareUpdateCombinationV2>();
@@ -734,11 +734,11 @@ namespace MB.CPNT.Internal.Storage
 
             if (0 == diskDriveInfo.Count) {
                 this.m_loger.Debug("The list of the device update information is empty.");
-                return para1;
+                return tag;
             }
 
             OnUIEvent(diskDriveInfo);
-            return para1;
+            return tag;
         }
 
         private void ToDeviceCapabilityDesp4MultipleDevices(List<ICStorageDiskDriveInfo> sourceDiskDriveInfo, List<ICStorageFirmwareUpdateCombinationV2> sourceFirmwareUpdateInfos, ref List<Device_Capability_Desp> destinationDeviceCapability)
@@ -1066,7 +1066,7 @@ namespace MB.CPNT.Internal.Storage
 
         private void report_event(SetupStatus updateStatus, int updateProgressPercentage)
         {
-            Device_Capability_Desp deviceCapabilityDecription = null;
+            Device_Capability_Desp deviceCapabilityDescription = null;
             int _updateItemIndex = 0;
             string updateItemInfoText = string.Empty;
 
@@ -1083,18 +1083,18 @@ namespace MB.CPNT.Internal.Storage
             this.UpdateItems[_updateItemIndex].Status.ProgressValue = updateProgressPercentage;
             
             updateItemInfoText = ICJsonGenerater.ToString(new List<UpdateItemInfo>() { this.UpdateItems[_updateItemIndex] }, typeof(List<UpdateItemInfo>));
-            UserControlConverter.GenerateStorage(0, out deviceCapabilityDecription);
-            if (null == deviceCapabilityDecription) {
+            UserControlConverter.GenerateStorage(0, out deviceCapabilityDescription);
+            if (null == deviceCapabilityDescription) {
                 return;
             }
 
-            deviceCapabilityDecription.Ext_Desp.Add("Cap_Update", "Update_Status");
-            deviceCapabilityDecription.Ext_Desp.Add("Update_List", updateItemInfoText);
+            deviceCapabilityDescription.Ext_Desp.Add("Cap_Update", "Update_Status");
+            deviceCapabilityDescription.Ext_Desp.Add("Update_List", updateItemInfoText);
 
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => {
                 List<Device_Capability_Desp> lstEvents = new List<Device_Capability_Desp>();
                 
-                lstEvents.Add(deviceCapabilityDecription);
+                lstEvents.Add(deviceCapabilityDescription);
                 this.OnUIEvent(lstEvents);
             }));
         }

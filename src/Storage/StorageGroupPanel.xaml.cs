@@ -244,7 +244,7 @@ namespace MB.CPNT.Internal.Storage
 			List <Device_Capability_Desp> newDeviceCapabilityDescriptions = null;
 			string newDeviceCapabilityDescriptionAsString = string.Empty;
 			CultureInfo usCulture = new CultureInfo("en-US");
-			string tmpValue1 = string.Empty;;
+			string capUpdateValue = string.Empty;
 			bool isEqualQuery = false;
 			bool isEqualQueryOffline = false;
 			string dbgTxt = string.Empty;
@@ -262,12 +262,12 @@ namespace MB.CPNT.Internal.Storage
 					{
 						// The caller must supply a Cap_Update key, because the dictionary indexer
 						// throws when the key is absent, and the exception leaves SyncUI.
-						tmpValue1 = DevInfo.Ext_Desp["Cap_Update"];
+						capUpdateValue = DevInfo.Ext_Desp["Cap_Update"];
 						// Case-sensitive comparison: "Query" and "Query_Offline" start a rebuild,
 						// "Update_List" starts the update of the items it lists, and "query" or
 						// any other value is ignored.
-						isEqualQuery = String.Compare(tmpValue1, "Query", false, usCulture) == 0;
-						isEqualQueryOffline = String.Compare(tmpValue1, "Query_Offline", false, usCulture) == 0;
+						isEqualQuery = String.Compare(capUpdateValue, "Query", false, usCulture) == 0;
+						isEqualQueryOffline = String.Compare(capUpdateValue, "Query_Offline", false, usCulture) == 0;
 
 						if (isEqualQuery || isEqualQueryOffline)
 						{
@@ -280,7 +280,7 @@ namespace MB.CPNT.Internal.Storage
 								_ = AsyncSendUpdatesList();
 							}));
 						}
-						else if (String.Compare(tmpValue1, "Update_List", false, usCulture) == 0)
+						else if (String.Compare(capUpdateValue, "Update_List", false, usCulture) == 0)
 						{
 							// The host hands back the items it picked, in the JSON form the panel
 							// sent them; they become the queue of the download-then-write chain,
@@ -1051,16 +1051,16 @@ namespace MB.CPNT.Internal.Storage
 		/// </summary>
 		private void UcStorageMenuBar_RescanButtonClick(object sender, RoutedEventArgs e)
 		{
-			StorageMenuBar soruceControl = null;
+			StorageMenuBar sourceControl = null;
 
-			soruceControl = sender as StorageMenuBar;
+			sourceControl = sender as StorageMenuBar;
 
-			if (soruceControl == null)
+			if (sourceControl == null)
 			{
 				return;
 			}
 
-			soruceControl.IsEnabled = false;
+			sourceControl.IsEnabled = false;
 			ContentLayoutGrid.IsEnabled = false;
 			StopHardwareMonitorTimer();
 
@@ -1074,15 +1074,15 @@ namespace MB.CPNT.Internal.Storage
 		/// </summary>
 		private void UcStorageMenuBar_SelectionChanged(object sender, RoutedEventArgs e)
 		{
-			StorageMenuBar soruceControl = null;
+			StorageMenuBar sourceControl = null;
 			StorageSelectionChangedRoutedEventArgs newData = null;
 			bool canRetrieveFromHealthCache = true; // 優先從Health快取裡面找Smart資訊，找不到才自己解析S.M.A.R.T.原始資料
 			ICStorageDiskDriveInfo diskDriveInfo = null;
 			Device_Capability_Desp newDeviceCapability = null;
 
-			soruceControl = sender as StorageMenuBar;
+			sourceControl = sender as StorageMenuBar;
 
-			if (soruceControl == null)
+			if (sourceControl == null)
 			{
 				return;
 			}
@@ -1093,14 +1093,14 @@ namespace MB.CPNT.Internal.Storage
 			{
 				return;
 			}
-			if (newData.NewSelection >= soruceControl.Items.Count)
+			if (newData.NewSelection >= sourceControl.Items.Count)
 			{
 				return;
 			}
 
 			// NewSelection is only checked against the upper bound, so a negative index is not
 			// filtered here.
-			diskDriveInfo = soruceControl.Items[newData.NewSelection];
+			diskDriveInfo = sourceControl.Items[newData.NewSelection];
 
 			if (diskDriveInfo == null)
 			{
@@ -1432,7 +1432,7 @@ namespace MB.CPNT.Internal.Storage
 		private void StorageSecureEraseBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
 			Device_Capability_Desp newDeviceCapability = null;
-			bool isSecureEraseSuceessfully = false;
+			bool isSecureEraseSuccessful = false;
 
             if (sender is StorageSecureEraseBackgroundWorker == false)
 			{
@@ -1448,15 +1448,15 @@ namespace MB.CPNT.Internal.Storage
 			{
 				m_loger.Error(e.Error, "SecureErase is failed.");
 
-				isSecureEraseSuceessfully = false;
-				ShowSecureEraseResultMessageBox(isSecureEraseSuceessfully);
+				isSecureEraseSuccessful = false;
+				ShowSecureEraseResultMessageBox(isSecureEraseSuccessful);
 			}
 			else if (e.Cancelled)
 			{
 				m_loger.Debug("CancelAsync was called.");
 
-				isSecureEraseSuceessfully = false;
-				ShowSecureEraseResultMessageBox(isSecureEraseSuceessfully);
+				isSecureEraseSuccessful = false;
+				ShowSecureEraseResultMessageBox(isSecureEraseSuccessful);
 			}
 			else
 			{
@@ -1465,8 +1465,8 @@ namespace MB.CPNT.Internal.Storage
 				// cancelled.
 				newDeviceCapability = e.Result as Device_Capability_Desp;
 
-				isSecureEraseSuceessfully = true;
-				ShowSecureEraseResultMessageBox(isSecureEraseSuceessfully);
+				isSecureEraseSuccessful = true;
+				ShowSecureEraseResultMessageBox(isSecureEraseSuccessful);
 			}
 			UcStorageSecureErasePanel.DeviceCapability = newDeviceCapability;
 		}
@@ -1619,7 +1619,7 @@ namespace MB.CPNT.Internal.Storage
 
 			jsonMessage4UI = StorageGenerater.ToJsonString(newUIArgs);
 
-			if (string.IsNullOrEmpty(jsonMessage4UI) || string.IsNullOrEmpty(jsonMessage4UI))
+			if (string.IsNullOrEmpty(jsonMessage4UI))
 			{
 				return diskCapabilityDesp;
 			}
@@ -1656,7 +1656,7 @@ namespace MB.CPNT.Internal.Storage
 
 			jsonMessage4UI = StorageGenerater.ToJsonString(newUIArgs);
 
-			if (string.IsNullOrEmpty(jsonMessage4UI) || string.IsNullOrEmpty(jsonMessage4UI))
+			if (string.IsNullOrEmpty(jsonMessage4UI))
 			{
 				return diskCapabilityDesp;
 			}
@@ -1698,7 +1698,7 @@ namespace MB.CPNT.Internal.Storage
 
 			jsonMessage4UI = StorageGenerater.ToJsonString(newUIArgs);
 
-			if (string.IsNullOrEmpty(jsonMessage4UI) || string.IsNullOrEmpty(jsonMessage4UI))
+			if (string.IsNullOrEmpty(jsonMessage4UI))
 			{
 				return;
 			}
@@ -1765,10 +1765,10 @@ namespace MB.CPNT.Internal.Storage
 		}
 		/// <summary>
 		/// Rebuilds the firmware update list and raises it through UI_Event. It queries the drives,
-		/// downloads the firmware table, builds one descriptor, and returns para1 unchanged on
+		/// downloads the firmware table, builds one descriptor, and returns tag unchanged on
 		/// every path.
 		/// </summary>
-		private string ConvertListPassthrough(string para1)
+		private string ConvertListPassthrough(string tag)
 		{
 			List<Device_Capability_Desp> newDeviceCapabilityDescriptions = null;
 			List<ICStorageDiskDriveInfo> currentDiskDrivesInfo = null;
@@ -1784,7 +1784,7 @@ namespace MB.CPNT.Internal.Storage
 			{
 				m_loger.Debug("No device detected.");
 
-				return para1;
+				return tag;
 			}
 
 			currentFirmwareSizingInfo = new List<ICStorageFirmwareUpdateCombinationV2>();
@@ -1805,13 +1805,13 @@ namespace MB.CPNT.Internal.Storage
 			{
 				m_loger.Debug("The list of the device update information is empty.");
 
-				return para1;
+				return tag;
 			}
 
 			// The event handlers run synchronously on whatever thread called this method.
 			OnUIEvent(newDeviceCapabilityDescriptions);
 
-			return para1;
+			return tag;
 		}
 
 		[Obsolete("This method is obsolete. Use ToDeviceCapabilityDesp4OneDevices instead.")]
@@ -2307,9 +2307,9 @@ namespace MB.CPNT.Internal.Storage
 			}
 
 			// 從Internet下載最新韌體清單
-			StorageDownloadFirmwareEx soruce = new StorageDownloadFirmwareEx();
+			StorageDownloadFirmwareEx source = new StorageDownloadFirmwareEx();
 
-			soruce.DownloadTable(ref pFirmwareAvailableInfos);
+			source.DownloadTable(ref pFirmwareAvailableInfos);
 		}
 		/// <summary>
 		/// Joins the site URI and the relative path with one "/" added by this code: base "site/"

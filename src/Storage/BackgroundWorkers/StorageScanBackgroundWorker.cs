@@ -48,13 +48,12 @@ namespace MB.CPNT.Internal.Storage.BackgroundWorkers
 
             _getUiEventJsonString = StorageGenerater.ToJsonString(_uiArgs);
 
-            if (string.IsNullOrEmpty(_getUiEventJsonString) || string.IsNullOrEmpty(_getUiEventJsonString))
+            if (string.IsNullOrEmpty(_getUiEventJsonString))
                 return;
 
             // A false return and a null output both leave Result null, so the completion handler
             // cannot tell which of the two happened.
-            bool _b = ICDiskDriveDetector.Instance.Get_SetCapability(_getUiEventJsonString, out _hardwareCapabilityDesp);
-            if (!_b )
+            if (!ICDiskDriveDetector.Instance.Get_SetCapability(_getUiEventJsonString, out _hardwareCapabilityDesp))
                 return;
 
             if (_hardwareCapabilityDesp == null)

@@ -39,7 +39,7 @@ namespace MB.CPNT.Internal.Storage.BackgroundWorkers
 
             _getUiEventJsonString = StorageGenerater.ToJsonString(_uiArgs);
 
-            if (string.IsNullOrEmpty(_getUiEventJsonString) || string.IsNullOrEmpty(_getUiEventJsonString))
+            if (string.IsNullOrEmpty(_getUiEventJsonString))
                 return bRet;
 
             bRet = ICDiskDriveDetector.Instance.Get_SetCapability(_getUiEventJsonString, out targetResult);

@@ -37,7 +37,7 @@ namespace MB.CPNT.Internal.Storage.BackgroundWorkers
 
             _getUiEventJsonString = StorageGenerater.ToJsonString(_uiArgs);
 
-            if (string.IsNullOrEmpty(_getUiEventJsonString) || string.IsNullOrEmpty(_getUiEventJsonString))
+            if (string.IsNullOrEmpty(_getUiEventJsonString))
                 return _hardwareCapabilityDesp;
 
             if (!ICDiskDriveDetector.Instance.Get_SetCapability(_getUiEventJsonString, out _hardwareCapabilityDesp))

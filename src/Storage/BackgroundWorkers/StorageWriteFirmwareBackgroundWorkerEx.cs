@@ -36,30 +36,30 @@ namespace MB.CPNT.Internal.Storage.BackgroundWorkers
             string _submitFirmwareFilePath = string.Empty;
             int _downloadProgress = 20;
             int _minSleepTime = 1000;
-            int _waitTime = 10;
+            int _progressStep = 10;
 
             StorageGenerater.Create4WriteUIArgsByPhysicalAddress(ICStorageTargetTypes.StorageTarget_Firmware_Write,
                 targetDiskDrivePhysicalAddress, targetDiskDriveFirmwareFilePath, out _uiArgs);
             if (_uiArgs == null) { return _hardwareCapabilityDesp; }
             this.ReportProgress(_downloadProgress);
             Thread.Sleep(_minSleepTime);
-            _downloadProgress += _waitTime;
+            _downloadProgress += _progressStep;
 
             StorageGenerater.CreateUIEventArgs(_uiArgs, out _uiEvent);
             if (_uiEvent == null) { return _hardwareCapabilityDesp; }
             this.ReportProgress(_downloadProgress);
             Thread.Sleep(_minSleepTime);
-            _downloadProgress += _waitTime;
+            _downloadProgress += _progressStep;
 
 
             _getUiEventJsonString = StorageGenerater.ToJsonString(_uiArgs);
 
-            if (string.IsNullOrEmpty(_getUiEventJsonString) || string.IsNullOrEmpty(_getUiEventJsonString))
+            if (string.IsNullOrEmpty(_getUiEventJsonString))
                 return _hardwareCapabilityDesp;
 
             this.ReportProgress(_downloadProgress);
             Thread.Sleep(_minSleepTime);
-            _downloadProgress += _waitTime;
+            _downloadProgress += _progressStep;
 
             ICDiskDriveDetector _diskDetector = ICDiskDriveDetector.Instance;
 
