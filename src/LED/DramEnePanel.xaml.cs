@@ -420,7 +420,6 @@ namespace MB.CPNT.Internal.LED
         /// </summary>
         private bool InitRamObjects()
         {
-            var tblSpdInfo = new List<UleRamModuleInformation>();
             var customizeDir = string.Empty;
 
             this.m_devMgmnt = PeripheralDeviceManagement.CreateInstance(customizeDir);
@@ -463,7 +462,6 @@ namespace MB.CPNT.Internal.LED
             pCurrentConfigs = new ICLedInputArgs();
             pCurrentConfigs.FunctionSelection = ICLedMemoryTargetTypes.Memory;
             var pConfignsArray = new List<ICLedConfig>();
-            var tempConfigArray = new ICLedInputArgs();
 
             // The default profile is eight static entries at brightness and speed level 2 with
             // color 0xFF0000, stored as key 0 and marked selected. UpdateAreaListInfo stretches
@@ -2323,7 +2321,6 @@ namespace MB.CPNT.Internal.LED
         private void UcProfileComboBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
             var pProfileComboBox = sender as ProfileComboBox;
-            var pTempConfiguration = string.Empty;
             int index = 0;
             ICLedInputArgs pTempConfigs = null;
 
@@ -2924,7 +2921,6 @@ namespace MB.CPNT.Internal.LED
 
         private string GetMultiLanguage(string key)
         {
-            string strTemp = string.Empty;
             string uiCultureName = string.Empty;
             uiCultureName = string.Format("LED_{0}", key);
 

@@ -880,8 +880,6 @@ namespace MB.CPNT.Internal.LED
         /// </summary>
         private bool InitRamObjects()
         {
-            List<UleRamModuleInformation> internalInfo = new List<UleRamModuleInformation>();
-            string str = string.Empty;
 
             m_devMgmnt = PeripheralDeviceManagement.CreateInstance("");
             return m_devMgmnt.IsSupported;
@@ -1575,7 +1573,6 @@ namespace MB.CPNT.Internal.LED
                 return;
             }
             Configuration.LedColor0 = colorValue;
-            System.Windows.Media.Color mediaColor = LedConverter.ToMediaColor(colorValue);
             
             if ((Configuration.EffectMode == ICLightingEffectModes.Static) ||
                 (Configuration.EffectMode == ICLightingEffectModes.Pulse) ||

@@ -93,7 +93,7 @@ namespace MB.CPNT.Internal.LED
                
                 theControl.HandleOnLightPatternPropertyChanged(newLightPattern);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                
             }
@@ -121,7 +121,7 @@ namespace MB.CPNT.Internal.LED
 
                 theControl.HandleOnDisplayLocationPropertyChanged(newDisplayLocation);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }

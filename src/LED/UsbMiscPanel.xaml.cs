@@ -644,7 +644,6 @@ namespace MB.CPNT.Internal.LED
         private bool InitUsbMisceObjects()
         {
             bool bResult = false;
-            string szDeviceName = string.Empty;
             ICLedOverallDetail destinationInfo = null;
             ArrayList lstDeviceList = null;
 
@@ -1619,7 +1618,6 @@ namespace MB.CPNT.Internal.LED
         private void UcProfileComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             ProfileComboBox pSender = null;
-            string pProfileFileName = string.Empty;
             int iSelectedIndex = 0;
             ICLedConfig newConfig = null;
             List<ICLedConfig4MutliDev> pCurrentConfig = null;
