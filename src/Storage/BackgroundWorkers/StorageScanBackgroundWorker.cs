@@ -38,7 +38,6 @@ namespace MB.CPNT.Internal.Storage.BackgroundWorkers
             UI_Args_Class _uiArgs = null;
             string _getUiEventJsonString = string.Empty;
             Device_Capability_Desp _hardwareCapabilityDesp = null;
-            string _getCapabilityResultJsonString = string.Empty;
 
             e.Result = null;
 

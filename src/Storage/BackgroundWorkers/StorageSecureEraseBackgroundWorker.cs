@@ -26,7 +26,6 @@ namespace MB.CPNT.Internal.Storage.BackgroundWorkers
             bool bRet = false;
             UI_Args_Class _uiArgs = null;
             string _getUiEventJsonString = string.Empty;
-            string _getCapabilityResultJsonString = string.Empty;
             Device_Capability_Desp _hardwareCapabilityDesp = null;
 
             targetResult = null;

@@ -27,7 +27,6 @@ namespace MB.CPNT.Internal.Storage.BackgroundWorkers
             string _getUiEventJsonString = string.Empty;
             Device_Capability_Desp _uiEvent = null;
             Device_Capability_Desp _hardwareCapabilityDesp = null;
-            string _getCapabilityResultJsonString = string.Empty;
 
             StorageGenerater.Create4WriteUIArgs(ICStorageTargetTypes.StorageTarget_Firmware_Write, targetDiskDrive,targetDiskDriveFirmwareFilePath, out _uiArgs);
             if (_uiArgs == null) { return _hardwareCapabilityDesp; }

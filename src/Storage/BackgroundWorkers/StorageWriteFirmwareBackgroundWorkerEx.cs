@@ -33,7 +33,6 @@ namespace MB.CPNT.Internal.Storage.BackgroundWorkers
             string _getUiEventJsonString = string.Empty;
             Device_Capability_Desp _uiEvent = null;
             Device_Capability_Desp _hardwareCapabilityDesp = null;
-            string _submitFirmwareFilePath = string.Empty;
             int _downloadProgress = 20;
             int _minSleepTime = 1000;
             int _progressStep = 10;
