@@ -57,10 +57,8 @@ namespace MB.CPNT.Internal.Languages
         /// </summary>
         public void ToFileName(string sourceLocaleName, out string destinationLocaleName, out string destinationFileName)
         {
-            string result = string.Empty;
             CultureInfo defaultCultureInfo = new CultureInfo(TXT_DEFAULT_LOCAL_NAME);
             string localeName = string.Empty;
-            string convertResult = string.Empty;
 
             destinationLocaleName = string.Empty;
             destinationFileName = string.Empty;
@@ -217,7 +215,7 @@ namespace MB.CPNT.Internal.Languages
         private bool CheckSupport(string newLocaleName)
         {
             bool result = false;
-            string supportedCultures = string.Empty;
+            string supportedCulture = string.Empty;
             CultureInfo defaultCultureInfo = new CultureInfo(TXT_DEFAULT_LOCAL_NAME);
 
             if (string.IsNullOrEmpty(newLocaleName) || string.IsNullOrWhiteSpace(newLocaleName))
@@ -227,8 +225,8 @@ namespace MB.CPNT.Internal.Languages
 
             for (int i = 0; i < SupportedCultures.Count; i++)
             {
-                supportedCultures = SupportedCultures[i];
-                result = string.Compare(newLocaleName, supportedCultures, false, defaultCultureInfo) == 0;
+                supportedCulture = SupportedCultures[i];
+                result = string.Compare(newLocaleName, supportedCulture, false, defaultCultureInfo) == 0;
                 if (result)
                 {
                     break;
@@ -244,7 +242,6 @@ namespace MB.CPNT.Internal.Languages
         /// </summary>
         private string InternalToLocalName(string newLocaleName)
         {
-            string compareResult = string.Empty;
             CultureInfo defaultCultureInfo = new CultureInfo(TXT_DEFAULT_LOCAL_NAME);
             string finalLocalName = string.Empty;
 
