@@ -120,7 +120,7 @@ namespace MB.CPNT.Internal.LED
       // call is not written back to lstEventArgs. Only changes made to the list object itself
       // reach it.
       UserControlConverter.GenerateRgbAIC(ref sSyncUIEvent);
-      Loaded += StorageDevicePanel_Loaded;
+      Loaded += AicSSDPanel_Loaded;
     }
 
     #endregion
@@ -689,13 +689,13 @@ namespace MB.CPNT.Internal.LED
 
     #region Events handler
     /// <summary>
-    ///   Handles the Loaded event of the StorageDevicePanel control.
+    ///   Handles the Loaded event of the AicSSDPanel control.
     /// </summary>
     /// <param name="sender">The source of the event.</param>
     /// <param name="e">The <see cref="RoutedEventArgs" />
     ///        instance containing the event data.
     /// </param>
-    private void StorageDevicePanel_Loaded(object sender, RoutedEventArgs e)
+    private void AicSSDPanel_Loaded(object sender, RoutedEventArgs e)
     {
       ICLedConfig sConfig = null;
       if (m_devMgmnt == null && m_devSsd == null)
