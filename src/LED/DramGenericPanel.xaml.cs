@@ -447,7 +447,7 @@ namespace MB.CPNT.Internal.LED
                     tempConfig.EffectMode = ICLightingEffectModes.Rainbow;
                     Win32UpdateRgbControl(tempConfig);
                     m_bExecutedRainbowFlag = true;
-                    m_ReportInfoStr = String.Format("SyncRGB ExecutedRainbow");
+                    m_ReportInfoStr = "SyncRGB ExecutedRainbow";
                     m_loger.Info(m_ReportInfoStr);
                 }
 
