@@ -1319,7 +1319,7 @@ namespace MB.CPNT.Internal.Storage
                 warningMessage = string.Format("The number of SSD found is {0}.", this.UcStorageMenuBar.Items.Count);
             }
             else {
-                warningMessage = string.Format("SSD not detected.");
+                warningMessage = "SSD not detected.";
             }
 
             this.m_loger.Info(warningMessage);
@@ -1386,7 +1386,7 @@ namespace MB.CPNT.Internal.Storage
             string warningMessage = String.Empty;
 
             lock (this.m_syncUILocker) {
-                warningMessage = string.Format("Lock in IGBT_Usercontrol_Interface.SyncUI", new object[] { });
+                warningMessage = "Lock in IGBT_Usercontrol_Interface.SyncUI";
                 this.m_loger.Debug(warningMessage);
 
                 switch (DevInfo.FunctionPage) { 

@@ -241,8 +241,6 @@ namespace MB.CPNT.Internal.Storage
 			// list on the UI thread; the first Cap_SsdTool call may start the delayed drive scan,
 			// and later ones become service commands; Get_All_Support always becomes a service
 			// command. Every other page is only logged.
-			List <Device_Capability_Desp> newDeviceCapabilityDescriptions = null;
-			string newDeviceCapabilityDescriptionAsString = string.Empty;
 			CultureInfo usCulture = new CultureInfo("en-US");
 			string capUpdateValue = string.Empty;
 			bool isEqualQuery = false;
@@ -253,7 +251,7 @@ namespace MB.CPNT.Internal.Storage
 			// actions and background tasks run after it is released.
 			lock (m_syncUILocker)
 			{
-				dbgTxt = string.Format("Lock in IGBT_Usercontrol_Interface.SyncUI", new object[] {});
+				dbgTxt = "Lock in IGBT_Usercontrol_Interface.SyncUI";
 				m_loger.Debug(dbgTxt);
 
 				switch (DevInfo.FunctionPage)
@@ -449,7 +447,7 @@ namespace MB.CPNT.Internal.Storage
 			// interleave their processing.
 			lock (m_syncUILocker)
 			{
-				dbgTxt = string.Format("Lock in SyncWebUI", new object[] { });
+				dbgTxt = "Lock in SyncWebUI";
 				if (m_loger != null)
 				{
 					m_loger.Debug(dbgTxt);
@@ -2622,7 +2620,7 @@ namespace MB.CPNT.Internal.Storage
 			}
 			else
 			{
-				diskMessageInfo = string.Format("SSD not detected.", new object[] { });
+				diskMessageInfo = "SSD not detected.";
 			}
 
 			m_loger.Info(diskMessageInfo);
@@ -2839,7 +2837,7 @@ namespace MB.CPNT.Internal.Storage
 							{
 								var tmpStorageInfos = new Dictionary<string, string>();
 
-								m_loger?.Debug(string.Format("DispatchReceivedCommandAsync [Read]: before RetrieveDiskHealth."));
+								m_loger?.Debug("DispatchReceivedCommandAsync [Read]: before RetrieveDiskHealth.");
 								RetrieveDiskHealth(ref tmpStorageInfos);
 								m_loger?.Debug(string.Format(
 									"DispatchReceivedCommandAsync [Read]: after RetrieveDiskHealth, storInfo={0}.",
